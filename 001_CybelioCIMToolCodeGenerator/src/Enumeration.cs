@@ -1,0 +1,10 @@
+namespace Cybelio.CIMTool.CodeGenerator
+{
+    /// <summary>
+    /// Represents a CIM enumeration
+    /// </summary>
+    public class Enumeration : NamedElement
+    {
+
+    }
+}

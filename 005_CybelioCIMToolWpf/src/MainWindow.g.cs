@@ -1,0 +1,339 @@
+namespace Cybelio.CIMTool.Wpf {
+    using System;
+    using System.Diagnostics;
+    using System.Windows;
+    using System.Windows.Automation;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Ink;
+    using System.Windows.Markup;
+    using System.Windows.Media;
+    using System.Windows.Media.Animation;
+    using System.Windows.Media.Effects;
+    using System.Windows.Media.Media3D;
+    using System.Windows.Media.TextFormatting;
+    using System.Windows.Controls.WpfPropertyGrid;
+    using AvalonDock;
+    using AvalonDock.Layout;
+    using AvalonDock.Controls;
+    using AvalonDock.Layout.Serialization;
+    using Cybelio.CIMTool.Wpf.Types;
+    /// <summary>
+    /// MainWindow
+    /// </summary>
+    public class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+        private static Cybelio.CIMTool.Wpf.MainWindow instance;
+        
+        #line 155 "..\..\MainWindow.xaml"
+        internal AvalonDock.DockingManager dockingManager;
+        
+        #line default
+        #line hidden
+        
+        #line 162 "..\..\MainWindow.xaml"
+        internal System.Windows.Controls.MenuItem NewQueryMenuItem;
+        
+        #line default
+        #line hidden
+        
+        #line 167 "..\..\MainWindow.xaml"
+        internal System.Windows.Controls.MenuItem GenerateCodeMenuItem;
+        
+        #line default
+        #line hidden
+        
+        #line 169 "..\..\MainWindow.xaml"
+        internal System.Windows.Controls.MenuItem VisualizeNamespace;
+        
+        #line default
+        #line hidden
+        
+        #line 178 "..\..\MainWindow.xaml"
+        internal AvalonDock.Layout.LayoutDocumentPane layoutDocumentPane;
+        
+        #line default
+        #line hidden
+        
+        #line 205 "..\..\MainWindow.xaml"
+        internal System.Windows.Controls.WpfPropertyGrid.PropertyGrid propertyGrid;
+        
+        #line default
+        #line hidden
+        
+        private bool _contentLoaded;
+        
+        public MainWindow() {
+            this.InitializeComponent();
+            instance = this;
+        }
+        
+        public static Cybelio.CIMTool.Wpf.MainWindow Instance {
+            get { return instance; }
+        }
+
+        private Cybelio.CIMTool.Wpf.Types.CIMTool Data {
+            get { return (Cybelio.CIMTool.Wpf.Types.CIMTool)DataContext; }
+        }
+        public Cybelio.CIMTool.Types.BaseElement SelectedElement
+        {
+            get
+            {
+                return propertyGrid.SelectedObject as Cybelio.CIMTool.Types.BaseElement;
+            }
+            set
+            {
+                if (propertyGrid.SelectedObject != value)
+                {
+                    MetadataRepository.Clear();
+                    propertyGrid.SelectedObject = value;
+                }
+            }
+        }
+
+        private void TreeView_SelectedItemChanged_1(object sender, RoutedPropertyChangedEventArgs<object> e) {
+            Data.SelectedItem = e.NewValue as Wpf.Types.NodeBase;
+            propertyGrid.SelectedObject = e.NewValue;
+        }
+
+        private void NewQueryMenuItem_Click(object sender, RoutedEventArgs e) {
+            if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.ClassNode)
+            {
+                ClassNode classNode = (ClassNode)Data.SelectedItem;
+
+                var document = new LayoutDocument();
+                document.Title = "Query: " + classNode.Name;
+                var queryControl = new Cybelio.CIMTool.Wpf.Controls.QueryControl();
+                queryControl.VerticalAlignment = VerticalAlignment.Stretch;
+                queryControl.HorizontalAlignment = HorizontalAlignment.Stretch;
+
+                queryControl.Scope = classNode.Parent.ManagementScope;
+                queryControl.QueryString = "select * from " + classNode.Name;
+                document.Content = queryControl;
+                this.layoutDocumentPane.Children.Add(document);
+            }
+        }
+
+        private void GenerateCodeMenuItem_Click(object sender, RoutedEventArgs e) {
+            Cybelio.CIMTool.Types.ManagementScopeWrapper managementScope = null;
+            if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.ClassNode)
+            {
+                ClassNode classNode = (ClassNode)Data.SelectedItem;
+                managementScope = classNode.Parent.ManagementScope;
+            }
+            else if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.ClassesNode)
+            {
+                ClassesNode classesNode = (ClassesNode)Data.SelectedItem ;
+                managementScope = classesNode.ManagementScope;
+            }
+            else if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.NamespaceNode)
+            {
+                var nsNode = (NamespaceNode)Data.SelectedItem;
+                managementScope =  nsNode.ManagementScope;
+            }
+            if (managementScope != null)
+            {
+
+                var options = new Cybelio.CIMTool.CodeGenerator.GeneratorOptions();
+                options.RootManagementNamespace = "Cybelio.CIMTool.Generated.Mgmt";
+                options.ManagementNamespace = managementScope.Name;
+                options.ManagementPrefix = "IIs";
+
+                options.RootSerializationNamespace = "Cybelio.CIMTool.Generated.Mgmt." + managementScope.Name;
+                options.SerializationNamespace = "Types";
+                options.SerializationPrefix = "IIsS";
+
+                options.RootStorageNamespace = "Cybelio.CIMTool.Generated.Mgmt." + managementScope.Name;
+                options.StorageNamespace = "Storage";
+                options.StoragePrefix = "IIsStg";
+
+
+                var optionsWindow = new Cybelio.CIMTool.Wpf.Forms.GeneratorOptionsWindow();
+                optionsWindow.DataContext = options;
+                var dialogResult = optionsWindow.ShowDialog();
+                if (dialogResult != null && dialogResult==true)
+                {
+
+                    using (var codeProvider = new Cybelio.CIMTool.CodeGenerator.CodeProvider(Cybelio.CIMTool.CodeGenerator.CodeLanguage.CSharp, options))
+                    {
+                        var root = new Cybelio.CIMTool.CodeGenerator.Namespace(codeProvider, managementScope);
+                        root.GenerateManagementCode();
+                        using (var memoryStream = new System.IO.MemoryStream())
+                        {
+                            using (var memoryWriter = new System.IO.StreamWriter(memoryStream))
+                            {
+                                var codeGeneratorOptions = new System.CodeDom.Compiler.CodeGeneratorOptions();
+                                codeGeneratorOptions.BracingStyle = "C";
+                                codeProvider.CodeDomProvider.GenerateCodeFromNamespace(root.ManagementCodeNamespace, memoryWriter, codeGeneratorOptions);
+                                memoryWriter.Flush();
+                                var layoutDocument = new LayoutDocument();
+                                layoutDocument.Title = "Scope: " + managementScope.Name;
+
+                                var editor = new Cybelio.CIMTool.Wpf.Controls.EditorControl();
+                                memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
+                                editor.LoadFromSream(memoryStream);
+                                editor.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
+                                editor.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
+
+                                layoutDocument.Content = editor;
+                                layoutDocumentPane.Children.Add(layoutDocument);
+                            }
+                        }
+
+                        root.GenerateSerializationCode();
+                        using (var memoryStream = new System.IO.MemoryStream())
+                        {
+                            using (var memoryWriter = new System.IO.StreamWriter(memoryStream))
+                            {
+                                var codeGeneratorOptions = new System.CodeDom.Compiler.CodeGeneratorOptions();
+                                codeGeneratorOptions.BracingStyle = "C";
+                                codeProvider.CodeDomProvider.GenerateCodeFromNamespace(root.SerializationNamespace.SerializationCodeNamespace, memoryWriter, codeGeneratorOptions);
+                                memoryWriter.Flush();
+                                var layoutDocument = new LayoutDocument();
+                                layoutDocument.Title = "Scope: " + managementScope.Name;
+
+                                var editor = new Cybelio.CIMTool.Wpf.Controls.EditorControl();
+                                memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
+                                editor.LoadFromSream(memoryStream);
+                                editor.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
+                                editor.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
+
+                                layoutDocument.Content = editor;
+                                layoutDocumentPane.Children.Add(layoutDocument);
+                            }
+                        }
+
+
+                    }
+                }
+
+            }
+        }
+
+        private void VisualizeNamespace_Click(object sender, RoutedEventArgs e) {
+            if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.NamespaceNode)
+            {
+                var nsNode = (NamespaceNode)Data.SelectedItem;
+                var document = new LayoutDocument();
+                document.Title = "Namespace: " + nsNode.Name;
+                var scopeView = new Cybelio.CIMTool.Wpf.Controls.ScopeViewControl();
+                scopeView.VerticalAlignment = VerticalAlignment.Stretch;
+                scopeView.HorizontalAlignment = HorizontalAlignment.Stretch;
+                var viewModel = new Controls.ScopeViewModel();
+                viewModel.SetNamespace(nsNode);
+
+                scopeView.DataContext = viewModel;
+
+                document.Content = scopeView;
+                this.layoutDocumentPane.Children.Add(document);
+            }
+        }
+
+        private void TreeView_ContextMenuOpening_1(object sender, ContextMenuEventArgs e) {
+            if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.ClassNode)
+            {
+                NewQueryMenuItem.IsEnabled = true;
+            }
+            else
+            {
+                NewQueryMenuItem.IsEnabled = false;
+            }
+            if (Data.SelectedItem is Cybelio.CIMTool.Wpf.Types.NamespaceNode)
+            {
+                GenerateCodeMenuItem.IsEnabled = true;
+                VisualizeNamespace.IsEnabled = true;
+            }
+            else
+            {
+                GenerateCodeMenuItem.IsEnabled = false;
+                VisualizeNamespace.IsEnabled = false;
+            }
+        }
+        
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent() {
+            if (_contentLoaded) {
+                return;
+            }
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/Cybelio.CIMTool.Wpf;component/mainwindow.xaml", System.UriKind.Relative);
+            
+            #line 1 "..\..\MainWindow.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+            
+            #line default
+            #line hidden
+        }
+        
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
+            switch (connectionId)
+            {
+            case 1:
+            
+            #line 164 "..\..\MainWindow.xaml"
+            ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.NewQueryMenuItem_Click);
+            
+            #line default
+            #line hidden
+            return;
+            case 2:
+            this.dockingManager = ((AvalonDock.DockingManager)(target));
+            return;
+            case 3:
+            
+            #line 96 "..\..\MainWindow.xaml"
+            ((System.Windows.Controls.TreeView)(target)).SelectedItemChanged += new System.Windows.RoutedPropertyChangedEventHandler<object>(this.TreeView_SelectedItemChanged_1);
+            
+            #line default
+            #line hidden
+            
+            #line 98 "..\..\MainWindow.xaml"
+            ((System.Windows.Controls.TreeView)(target)).ContextMenuOpening += new System.Windows.Controls.ContextMenuEventHandler(this.TreeView_ContextMenuOpening_1);
+            
+            #line default
+            #line hidden
+            return;
+            case 4:
+            this.NewQueryMenuItem = ((System.Windows.Controls.MenuItem)(target));
+            
+            #line 163 "..\..\MainWindow.xaml"
+            this.NewQueryMenuItem.Click += new System.Windows.RoutedEventHandler(this.NewQueryMenuItem_Click);
+            
+            #line default
+            #line hidden
+            return;
+            case 5:
+            this.GenerateCodeMenuItem = ((System.Windows.Controls.MenuItem)(target));
+            
+            #line 168 "..\..\MainWindow.xaml"
+            this.GenerateCodeMenuItem.Click += new System.Windows.RoutedEventHandler(this.GenerateCodeMenuItem_Click);
+            
+            #line default
+            #line hidden
+            return;
+            case 6:
+            this.VisualizeNamespace = ((System.Windows.Controls.MenuItem)(target));
+            
+            #line 170 "..\..\MainWindow.xaml"
+            this.VisualizeNamespace.Click += new System.Windows.RoutedEventHandler(this.VisualizeNamespace_Click);
+            
+            #line default
+            #line hidden
+            return;
+            case 7:
+            this.layoutDocumentPane = ((AvalonDock.Layout.LayoutDocumentPane)(target));
+            return;
+            case 8:
+            this.propertyGrid = ((System.Windows.Controls.WpfPropertyGrid.PropertyGrid)(target));
+            return;
+            }
+            this._contentLoaded = true;
+        }
+    }
+}
