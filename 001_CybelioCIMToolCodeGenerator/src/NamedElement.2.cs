@@ -652,7 +652,7 @@ namespace Cybelio.CIMTool.CodeGenerator
             string propertyTypeName = String.Empty;
             switch (PropertyData.Type)
             {
-                case CimType.Void: propertyTypeName = "void"; break;
+                case CimType.None: propertyTypeName = "void"; break;
                 case CimType.Char16: propertyTypeName = "char"; break;
                 // References are emitted as their string path form rather than as typed objects.
                 case CimType.Reference: propertyTypeName = "string"; break;
@@ -689,20 +689,15 @@ namespace Cybelio.CIMTool.CodeGenerator
                         break;
                     }
                 case CimType.String: propertyTypeName = "string"; break;
-                case CimType.Sint8: propertyTypeName = "sbyte"; break;
-                case CimType.Uint8: propertyTypeName = "byte"; break;
-                case CimType.Sint16: propertyTypeName = "short"; break;
-                case CimType.Uint16: propertyTypeName = "ushort"; break;
-                case CimType.Sint32: propertyTypeName = "int"; break;
-                case CimType.Uint32: propertyTypeName = "uint"; break;
-                case CimType.Sint64: propertyTypeName = "long"; break;
-                case CimType.Uint64: propertyTypeName = "ulong"; break;
-                case CimType.Unknown: break;
-                case CimType.SecureString: break;
-                case CimType.BSTR: break;
+                case CimType.SInt8: propertyTypeName = "sbyte"; break;
+                case CimType.UInt8: propertyTypeName = "byte"; break;
+                case CimType.SInt16: propertyTypeName = "short"; break;
+                case CimType.UInt16: propertyTypeName = "ushort"; break;
+                case CimType.SInt32: propertyTypeName = "int"; break;
+                case CimType.UInt32: propertyTypeName = "uint"; break;
+                case CimType.SInt64: propertyTypeName = "long"; break;
+                case CimType.UInt64: propertyTypeName = "ulong"; break;
                 case CimType.Boolean: propertyTypeName = "bool"; break;
-                case CimType.Inherited: break;
-                case CimType.IUnknown: break;
             }
             // A property with an enumeration always takes the enum type, whatever the CIM type.
             if (Enumeration != null)
@@ -720,7 +715,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </summary>
         string GetPropertyTypeName()
         {
-            if (PropertyData.Type == CimType.Void)
+            if (PropertyData.Type == CimType.None)
                 return "void";
 
             string baseTypeName = GetPropertyBaseTypeName();

@@ -29,8 +29,7 @@ namespace Cybelio.CIMTool.Data
     }
 
     /// <summary>
-    /// No member is marked DataMember, so DataContract serialization writes neither name nor
-    /// children. Only the [Serializable] field-based formatters carry them.
+    /// A class and its subclasses, each child a Hierarchy of its own.
     /// </summary>
     [Serializable]
     [DataContract()]
@@ -43,11 +42,13 @@ namespace Cybelio.CIMTool.Data
         {
             children_ = new List<Hierarchy>();
         }
+        [DataMember()]
         public string name { get { return name_; } set { if (name_ == value) return; name_ = value; } }
         /// <summary>
         /// The equality check compares list references, so assigning a list with the same items but
         /// a different instance still replaces it.
         /// </summary>
+        [DataMember()]
         public List<Hierarchy> children { get { return children_; } set { if (children_ == value) return; children_ = value; } }
 
 

@@ -8,10 +8,6 @@ namespace Cybelio.CIMTool.Data
     [DataContract()]
     public class ManagementClassInfoData
     {
-        /// <summary>
-        /// This class leaves no DataMember on SubClasses, so only BaseClass and Name cross a
-        /// DataContract boundary.
-        /// </summary>
         private string baseClass;
         private string name;
 
@@ -25,10 +21,7 @@ namespace Cybelio.CIMTool.Data
         public string BaseClass { get { return baseClass; } set { if (baseClass == value) return; baseClass = value; } }
         [DataMember()]
         public string Name { get { return name; } set { if (name == value) return; name = value; } }
-        /// <summary>
-        /// SubClasses is not a DataMember and is dropped by DataContract serialization. After such
-        /// a round trip it is null, because the constructor does not run.
-        /// </summary>
+        [DataMember()]
         public List<string> SubClasses { get { return subClasses; } set { if (subClasses == value) return; subClasses = value; } }
     }
 }

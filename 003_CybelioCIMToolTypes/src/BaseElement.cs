@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using Cybelio.CIMTool.Data.Helpers;
-using Cybelio.CIMTool.Types.ProjectTypes;
 using Cybelio.CIMTool.Data;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -56,7 +56,7 @@ namespace Cybelio.CIMTool.Types
         public virtual void AssignTo( Cybelio.CIMTool.Data.PropertyData data )
         {
             data.Name = Name;
-            data.Type = Type;
+            data.Type = (Cybelio.CIMTool.Data.CimType)Type;
             data.IsArray = IsArray;
             data.IsLocal = IsLocal;
             data.Origin = Origin;
