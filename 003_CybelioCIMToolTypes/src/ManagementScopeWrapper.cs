@@ -247,8 +247,8 @@ namespace Cybelio.CIMTool.Types
 
         /// <summary>
         /// Only Win32 classes whose names do not contain "Perf" become roots, and only when they
-        /// have no parent or their direct parent also matches that filter. Each root then brings
-        /// its whole subclass tree, without the filter.
+        /// have no parent or their direct parent does not match that filter; the others come under
+        /// their parent. Each root then brings its whole subclass tree, without the filter.
         /// </summary>
         public Cybelio.CIMTool.Data.Hierarchy GetHierarchy()
         {
@@ -265,7 +265,7 @@ namespace Cybelio.CIMTool.Types
                     if (cl.Derivation.Count > 0)
                     {
                         string classname = cl.Derivation[0];
-                        if (classname.StartsWith("Win32") && classname.IndexOf("Perf") < 0)
+                        if (!(classname.StartsWith("Win32") && classname.IndexOf("Perf") < 0))
                         {
                             result.children.Add(cl.GetHierarchy());
                         }

@@ -262,6 +262,10 @@ namespace Cybelio.CIMTool.Types
             }
             set
             {
+                if ( value is IObjectWrapper )
+                    this.value = ( (IObjectWrapper)value ).InnerObject;
+                else
+                    this.value = value;
             }
         }
 
