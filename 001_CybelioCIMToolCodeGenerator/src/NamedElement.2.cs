@@ -10,8 +10,7 @@ using System.Runtime.Serialization;
 namespace Cybelio.CIMTool.CodeGenerator
 {
     /// <summary>
-    /// An enumeration type generated for a property; Flags is stored but does not affect the
-    /// generated declaration here.
+    /// An enumeration type generated for a property; a Flags one is declared with FlagsAttribute.
     /// </summary>
     public class PropertyEnumeration : NamedElement
     {
@@ -39,6 +38,8 @@ namespace Cybelio.CIMTool.CodeGenerator
                 {
                     codeTypeDeclaration = new CodeTypeDeclaration(Name);
                     codeTypeDeclaration.IsEnum = true;
+                    if (flags)
+                        codeTypeDeclaration.CustomAttributes.Add(new CodeAttributeDeclaration(new CodeTypeReference(typeof(FlagsAttribute))));
                 }
                 return codeTypeDeclaration; 
             } 
