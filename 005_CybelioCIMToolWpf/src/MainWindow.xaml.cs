@@ -21,46 +21,8 @@ namespace Cybelio.CIMTool.Wpf {
     /// <summary>
     /// MainWindow
     /// </summary>
-    public class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class MainWindow : System.Windows.Window {
         private static Cybelio.CIMTool.Wpf.MainWindow instance;
-        
-        #line 155 "..\..\MainWindow.xaml"
-        internal AvalonDock.DockingManager dockingManager;
-        
-        #line default
-        #line hidden
-        
-        #line 162 "..\..\MainWindow.xaml"
-        internal System.Windows.Controls.MenuItem NewQueryMenuItem;
-        
-        #line default
-        #line hidden
-        
-        #line 167 "..\..\MainWindow.xaml"
-        internal System.Windows.Controls.MenuItem GenerateCodeMenuItem;
-        
-        #line default
-        #line hidden
-        
-        #line 169 "..\..\MainWindow.xaml"
-        internal System.Windows.Controls.MenuItem VisualizeNamespace;
-        
-        #line default
-        #line hidden
-        
-        #line 178 "..\..\MainWindow.xaml"
-        internal AvalonDock.Layout.LayoutDocumentPane layoutDocumentPane;
-        
-        #line default
-        #line hidden
-        
-        #line 205 "..\..\MainWindow.xaml"
-        internal System.Windows.Controls.WpfPropertyGrid.PropertyGrid propertyGrid;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
         
         public MainWindow() {
             this.InitializeComponent();
@@ -247,93 +209,6 @@ namespace Cybelio.CIMTool.Wpf {
                 GenerateCodeMenuItem.IsEnabled = false;
                 VisualizeNamespace.IsEnabled = false;
             }
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/Cybelio.CIMTool.Wpf;component/mainwindow.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\MainWindow.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            
-            #line 164 "..\..\MainWindow.xaml"
-            ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.NewQueryMenuItem_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 2:
-            this.dockingManager = ((AvalonDock.DockingManager)(target));
-            return;
-            case 3:
-            
-            #line 96 "..\..\MainWindow.xaml"
-            ((System.Windows.Controls.TreeView)(target)).SelectedItemChanged += new System.Windows.RoutedPropertyChangedEventHandler<object>(this.TreeView_SelectedItemChanged_1);
-            
-            #line default
-            #line hidden
-            
-            #line 98 "..\..\MainWindow.xaml"
-            ((System.Windows.Controls.TreeView)(target)).ContextMenuOpening += new System.Windows.Controls.ContextMenuEventHandler(this.TreeView_ContextMenuOpening_1);
-            
-            #line default
-            #line hidden
-            return;
-            case 4:
-            this.NewQueryMenuItem = ((System.Windows.Controls.MenuItem)(target));
-            
-            #line 163 "..\..\MainWindow.xaml"
-            this.NewQueryMenuItem.Click += new System.Windows.RoutedEventHandler(this.NewQueryMenuItem_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 5:
-            this.GenerateCodeMenuItem = ((System.Windows.Controls.MenuItem)(target));
-            
-            #line 168 "..\..\MainWindow.xaml"
-            this.GenerateCodeMenuItem.Click += new System.Windows.RoutedEventHandler(this.GenerateCodeMenuItem_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 6:
-            this.VisualizeNamespace = ((System.Windows.Controls.MenuItem)(target));
-            
-            #line 170 "..\..\MainWindow.xaml"
-            this.VisualizeNamespace.Click += new System.Windows.RoutedEventHandler(this.VisualizeNamespace_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 7:
-            this.layoutDocumentPane = ((AvalonDock.Layout.LayoutDocumentPane)(target));
-            return;
-            case 8:
-            this.propertyGrid = ((System.Windows.Controls.WpfPropertyGrid.PropertyGrid)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }
