@@ -1,7 +1,7 @@
 // Stand-in for the framework's System.Management (WMI), for running this program off Windows.
 // The repository: namespaces, classes and instances compiled from MOF files into memory, read
 // from the file or folder in the WMI_REPOSITORY environment variable, else from the folder
-// "repository" beside this assembly.
+// "repository" that the build copies beside this assembly, in the program's folder.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -110,8 +110,7 @@ namespace System.Management
             string setting = Environment.GetEnvironmentVariable( "WMI_REPOSITORY" );
             if ( !string.IsNullOrEmpty( setting ) )
                 return setting;
-            string assembly = new Uri( typeof( Repository ).Assembly.CodeBase ).LocalPath;
-            return System.IO.Path.Combine( System.IO.Path.GetDirectoryName( assembly ), "repository" );
+            return System.IO.Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "repository" );
         }
 
         public static Repository Load( string location )
@@ -127,7 +126,7 @@ namespace System.Management
             else if ( File.Exists( location ) )
                 files = new[] { location };
             else
-                throw new FileNotFoundException( "The WMI repository (WMI_REPOSITORY) was not found.", location );
+                throw new FileNotFoundException( "The WMI repository (WMI_REPOSITORY) was not found: " + location, location );
             foreach ( string file in files )
                 new MofCompiler( repository, File.ReadAllText( file ), System.IO.Path.GetFileName( file ) ).Compile();
             return repository;
