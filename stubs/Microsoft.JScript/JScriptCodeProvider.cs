@@ -121,7 +121,7 @@ namespace Microsoft.JScript
 
         public void GenerateCodeFromExpression( CodeExpression e, TextWriter w, CodeGeneratorOptions o )
         {
-            w.Write( Expression( e ) );
+            throw new NotSupportedException( "expressions outside a member" );
         }
 
         public void GenerateCodeFromStatement( CodeStatement e, TextWriter w, CodeGeneratorOptions o )
@@ -131,9 +131,7 @@ namespace Microsoft.JScript
 
         public void GenerateCodeFromType( CodeTypeDeclaration e, TextWriter w, CodeGeneratorOptions o )
         {
-            writer = w;
-            indent = "";
-            Type( e );
+            throw new NotSupportedException( "types outside a namespace" );
         }
 
         void Line( string text )
