@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Windows.Forms;
 
 namespace Cybelio.CIMTool.Types
 {
@@ -12,7 +11,7 @@ namespace Cybelio.CIMTool.Types
     {
         public virtual PropertyDescriptorCollection GetItemProperties( PropertyDescriptor[] listAccessors )
         {
-            return ListBindingHelper.GetListItemProperties( typeof( T ) );
+            return TypeDescriptor.GetProperties( typeof( T ) );
         }
 
         public virtual string GetListName( PropertyDescriptor[] listAccessors )

@@ -76,6 +76,7 @@ namespace Cybelio.CIMTool.Types
             // Members is created fresh on every call, so a second Initialize discards earlier
             // entries.
             members = new Dictionary<string, MemberDataWrapper>();
+            propertyDescriptorCollection = null;
             if ( innerObject != null )
             {
                 var sp = innerObject.SystemProperties;

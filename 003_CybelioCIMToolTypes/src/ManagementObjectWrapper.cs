@@ -115,12 +115,12 @@ namespace Cybelio.CIMTool.Types
         }
 
         /// <summary>
-        /// Loads the object from its path; the cached collections built at construction are not
-        /// refreshed.
+        /// Loads the object from its path and rebuilds the cached collections from it.
         /// </summary>
         public void Get()
         {
             InnerObject.Get();
+            Initialize();
         }
     }
 }

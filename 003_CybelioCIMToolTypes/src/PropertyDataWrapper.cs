@@ -109,11 +109,9 @@ namespace Cybelio.CIMTool.Types
                 }
                 else if ( String.Compare( qualifier.Name, "key", StringComparison.OrdinalIgnoreCase ) == 0 )
                 {
-                    // A key is never nullable. The loop stops at the key qualifier, so qualifiers
-                    // enumerated after it, such as read, write or description, are not applied.
+                    // A key is never nullable.
                     isKey = true;
                     isNullable = false;
-                    break;
                 }
                 else if ( String.Compare( qualifier.Name, "static", StringComparison.OrdinalIgnoreCase ) == 0 )
                     isStatic = true;
@@ -239,11 +237,11 @@ namespace Cybelio.CIMTool.Types
         /// </summary>
         public Type GetDotNetType( )
         {
-            if ( Type == CimType.Object && Value is ManagementBaseObject )
+            if ( Type == CimType.Object && value is ManagementBaseObject )
             {
-                if ( Value is ManagementClass )
+                if ( value is ManagementClass )
                     return typeof( ManagementClassWrapper );
-                else if ( Value is ManagementObject )
+                else if ( value is ManagementObject )
                     return typeof( ManagementObjectWrapper );
 
                 return typeof( ManagementBaseObjectWrapper );

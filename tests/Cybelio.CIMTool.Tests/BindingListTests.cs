@@ -50,7 +50,8 @@ namespace Cybelio.CIMTool.Tests
         public void TypedListDescribesItsItemType()
         {
             ITypedList list = new PropertyDataCollectionWrapper();
-            Assert.NotNull(list.GetItemProperties(null).Find("Name", false));
+            Assert.NotNull(list.GetItemProperties(null).Find("IsKey", false));
+            Assert.Null(list.GetItemProperties(null).Find("Assembly", false));
             Assert.Equal("PropertyDataWrapper", list.GetListName(null));
         }
     }

@@ -55,6 +55,15 @@ namespace Cybelio.CIMTool.Tests
             process.Get();
             Assert.Equal(120u, process["ThreadCount"]);
             Assert.Null(process["StartupInfo"]);
+
+            var loaded = new ManagementObjectWrapper();
+            loaded.Path = process.Path;
+            loaded.Get();
+            Assert.Equal("4", loaded["Handle"]);
+            Assert.Equal(process.Properties.Count, loaded.Properties.Count);
+            Assert.Equal(process.Properties.Count, TypeDescriptor.GetProperties(loaded).Count);
+            Assert.Equal(process.Qualifiers.Count, loaded.Qualifiers.Count);
+            Assert.Equal("Win32_Process", loaded.SystemProperties["__CLASS"].Value);
         }
 
         [Fact]

@@ -30,6 +30,12 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal(typeof(char), disk["DriveLetter"].GetDotNetType());
             Assert.Equal("Caption", disk["Caption"].DisplayName);
             Assert.Equal("Size", disk["Size"].DisplayName);
+
+            var id = new ManagementClassWrapper(new ManagementScopeWrapper(@"\\.\ROOT\Shop"), new ManagementPathWrapper("Shop_Item"), new System.Management.ObjectGetOptions()).Properties["Id"];
+            Assert.True(id.IsKey);
+            Assert.False(id.IsNullable);
+            Assert.True(id.Write);
+            Assert.Equal("The id.", id.Description);
         }
 
         [Fact]
@@ -47,6 +53,8 @@ namespace Cybelio.CIMTool.Tests
             var startup = ClassTests.Class("Win32_Process").Properties["StartupInfo"];
             Assert.Equal(Types.CimType.Object, startup.Type);
             Assert.Equal("Win32_ProcessStartup", startup.PropertyClassName);
+            startup.Value = ClassTests.Class("Win32_ProcessStartup").CreateInstance();
+            Assert.Equal(typeof(ManagementObjectWrapper), startup.GetDotNetType());
             Assert.Equal("", ClassTests.Class("Win32_Process").Properties["Handle"].PropertyClassName);
         }
 

@@ -27,7 +27,7 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal(new[] { "Classes", "Namespaces" }, Names(tool.Items));
             Assert.Empty(((ClassesNode)tool.Items[0]).Items);
             var namespaces = (NamespacesNode)tool.Items[1];
-            Assert.Equal(new[] { "CIMV2", "DEFAULT" }, Names(namespaces.Items));
+            Assert.Equal(new[] { "CIMV2", "DEFAULT", "Shop" }, Names(namespaces.Items));
 
             NamespaceNode cimv2 = namespaces.Items[0];
             Assert.Equal(new[] { "Namespaces", "Classes" }, Names(cimv2.Items));
@@ -61,6 +61,12 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal("uint32", service.Properties[0].Qualifiers.Find("CIMTYPE").Value);
             Assert.True(service.SupportsUpdate);
             Assert.Equal("Create", service.Qualifiers.Find("CreateBy").Value);
+
+            var valueMap = (Qualifier)classes.Single(c => c.Name == "Win32_BaseService").Properties.Single(p => p.Name == "ErrorControl").Items
+                .Cast<NodeBase>().Single(q => q.GetDisplayLabel() == "ValueMap");
+            Assert.Equal("\"0\",\"1\",\"2\",\"3\"", valueMap.Value);
+            valueMap.Value = new[] { "4" };
+            Assert.Equal("\"4\"", valueMap.Value);
             Assert.Equal(new[] { "CIM_ManagedSystemElement", "Win32_BaseService" }, service.Items.OfType<RelatedClassesNode>().Single().Items.Select(c => c.Name));
         }
 

@@ -52,8 +52,8 @@ namespace Cybelio.CIMTool.Wpf.Types
             get { return data.PropagatesToSubclass; }
         }
         /// <summary>
-        /// A string array is turned into quoted items placed side by side with no separator, so
-        /// {"a","b"} becomes "a""b". The result is cached after the first read.
+        /// A string array is turned into quoted items joined with commas, so {"a","b"} becomes
+        /// "a","b". The result is cached after the first read.
         /// </summary>
         [Browsable(true)]
         public object Value 
@@ -69,10 +69,10 @@ namespace Cybelio.CIMTool.Wpf.Types
                             StringBuilder sb = new StringBuilder();
                             foreach ( var txt in (String[])data.Value )
                             {
-                                sb.Append( String.Format( "\"{0}\"", txt) );
+                                sb.Append( String.Format( "\"{0}\",", txt) );
                                 
                             }
-                            strings = sb.ToString();
+                            strings = sb.ToString().TrimEnd( ',' );
                         }
 
                         return strings;
@@ -82,13 +82,13 @@ namespace Cybelio.CIMTool.Wpf.Types
             }
             
             // The comparison checks object identity, so an equal value that is boxed separately is
-            // still written. The cached strings are not cleared, so a new array value keeps
-            // showing the old text.
+            // still written, and the cached strings are cleared.
             set 
             {
                 if ( data.Value != value )
                 {
                     data.Value = value;
+                    strings = null;
                 }
             }
         }
