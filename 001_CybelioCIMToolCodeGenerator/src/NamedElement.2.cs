@@ -796,11 +796,11 @@ namespace Cybelio.CIMTool.CodeGenerator
             }
             codeProvider = theCodeProvider;
             namespace_ = theNamespace;
-            rootNamespaceName = theCodeProvider.GeneratorOptions.RootSerializationNamespace;
+            rootNamespaceName = theCodeProvider.GeneratorOptions.RootStorageNamespace;
 
             elements = new Dictionary<string, NamedElement>();
 
-            if (String.IsNullOrWhiteSpace(theCodeProvider.GeneratorOptions.SerializationNamespace))
+            if (String.IsNullOrWhiteSpace(theCodeProvider.GeneratorOptions.StorageNamespace))
             {
                 Key = Scope.Name;
                 Name = AddName(Key);
@@ -808,7 +808,7 @@ namespace Cybelio.CIMTool.CodeGenerator
             else
             {
                 Key = Scope.Name;
-                Name = AddName(theCodeProvider.GeneratorOptions.SerializationNamespace);
+                Name = AddName(theCodeProvider.GeneratorOptions.StorageNamespace);
             }
 
             enablePrefix = true;

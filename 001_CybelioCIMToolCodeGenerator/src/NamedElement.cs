@@ -347,9 +347,9 @@ namespace Cybelio.CIMTool.CodeGenerator
                 {
                     if (!IsSystemDefined(name))
                     {
-                        // Dictionary.Add throws if the same raw key is added twice to one element,
-                        // even though a new name would be generated for it.
-                        names.Add(key, name);
+                        // A raw key added again keeps its first entry; its new name is kept
+                        // under that name.
+                        names[names.ContainsKey(key) ? name : key] = name;
                         return name;
                     }
                 }

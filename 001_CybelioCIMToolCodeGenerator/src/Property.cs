@@ -83,6 +83,29 @@ namespace Cybelio.CIMTool.CodeGenerator
         }
 
         /// <summary>
+        /// CodeDom writes no attributes for a snippet member, so a snippet gets the attributes of
+        /// AddCustomAttributes in its own text, in C# as the rest of the snippet.
+        /// </summary>
+        private void AppendCustomAttributes( StringBuilder sb, string indent )
+        {
+            sb.AppendLine( indent + "[System.ComponentModel.DisplayNameAttribute(" + ToLiteral( DisplayName ) + ")]" );
+            var description = Description;
+            if( !string.IsNullOrWhiteSpace( description ) )
+            {
+                sb.AppendLine( indent + "[System.ComponentModel.DescriptionAttribute(" + ToLiteral( description ) + ")]" );
+            }
+        }
+
+        private static string ToLiteral( string text )
+        {
+            using( var writer = new System.IO.StringWriter() )
+            {
+                CodeProvider.GetCSharpCodeProvider().GenerateCodeFromExpression( new System.CodeDom.CodePrimitiveExpression( text ), writer, null );
+                return writer.ToString();
+            }
+        }
+
+        /// <summary>
         /// Emits one of three shapes. Object and reference properties become hand-written text that
         /// wraps values through the namespace factory. Properties with an enumeration become
         /// hand-written text that casts to the enum. All others become a CodeDom property that
@@ -103,6 +126,7 @@ namespace Cybelio.CIMTool.CodeGenerator
                 // class, because snippet members are written out as given.
                 string indent = "        ";
                 StringBuilder sb = new StringBuilder();
+                AppendCustomAttributes( sb, indent );
                 string propertyClassName = PropertyData.PropertyClassName;
                 // With no declared class, the element type falls back to the generic BaseElement
                 // wrapper.
@@ -186,10 +210,8 @@ namespace Cybelio.CIMTool.CodeGenerator
                     sb.AppendLine( indent + "}" );
                 }
 
-                // The generated text is wrapped as a snippet member. The attributes are attached
-                // to that member, and the text itself has no attributes.
+                // The generated text, attributes included, is wrapped as a snippet member.
                 var codeTypeMemberSnippet = new System.CodeDom.CodeSnippetTypeMember( sb.ToString() );
-                AddCustomAttributes( codeTypeMemberSnippet );
 
                 System.CodeDom.CodeTypeDeclaration codeTypeDeclaration = Class.CodeTypeDeclaration;
                 codeTypeDeclaration.Members.Add( codeTypeMemberSnippet );
@@ -205,6 +227,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
                     string indent = "        ";
                     StringBuilder sb = new StringBuilder();
+                    AppendCustomAttributes( sb, indent );
                     string enumName = Enumeration.Name;
                     // C# keyword for the underlying CIM type, used in the setter casts. For
                     // example, UInt16 gives "ushort".
@@ -298,7 +321,6 @@ namespace Cybelio.CIMTool.CodeGenerator
                     }
 
                     var codeTypeMemberSnippet = new System.CodeDom.CodeSnippetTypeMember(sb.ToString());
-                    AddCustomAttributes(codeTypeMemberSnippet);
 
                     System.CodeDom.CodeTypeDeclaration codeTypeDeclaration = Class.CodeTypeDeclaration;
                     codeTypeDeclaration.Members.Add(codeTypeMemberSnippet);
@@ -787,12 +809,11 @@ namespace Cybelio.CIMTool.CodeGenerator
                     for( int i = 0; i < valuesList.Count; i++ )
                     {
                         int value;
-                        // The first map entry that is not an integer stops the loop. Earlier
-                        // members are kept and later ones are dropped. For example, map
-                        // {"0","x","2"} keeps only the first value.
+                        // A map entry that is not an integer is skipped, and the loop goes on.
+                        // For example, map {"0","x","2"} keeps the first and the third value.
                         if( int.TryParse( valueMapList[i], out value ) == false )
                         {
-                            break;
+                            continue;
                         }
                         enumeration.Add( valuesList[i], value );
                     }
@@ -833,7 +854,7 @@ namespace Cybelio.CIMTool.CodeGenerator
                         int value;
                         if( int.TryParse( bitMapList[i], out value ) == false )
                         {
-                            break;
+                            continue;
                         }
                         // BitMap entries are bit positions, not values. For example, map {"0","4"}
                         // gives 1 and 16.

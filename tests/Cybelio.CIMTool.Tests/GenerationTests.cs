@@ -14,9 +14,10 @@ namespace Cybelio.CIMTool.Tests
     public class GenerationTests
     {
         // Management and serialization code, made as GenerateCodeMenuItem_Click makes them.
-        internal static string[] Generate(CodeLanguage language)
+        // The third string is the storage code namespace's name.
+        internal static string[] Generate(CodeLanguage language, string scopePath = ScopeTests.CimV2)
         {
-            var scope = new ManagementScopeWrapper(ScopeTests.CimV2);
+            var scope = new ManagementScopeWrapper(scopePath);
             var options = new GeneratorOptions
             {
                 RootManagementNamespace = "Cybelio.CIMTool.Generated.Mgmt",
@@ -25,6 +26,9 @@ namespace Cybelio.CIMTool.Tests
                 RootSerializationNamespace = "Cybelio.CIMTool.Generated.Mgmt." + scope.Name,
                 SerializationNamespace = "Types",
                 SerializationPrefix = "IIsS",
+                RootStorageNamespace = "Cybelio.CIMTool.Generated.Mgmt." + scope.Name,
+                StorageNamespace = "Storage",
+                StoragePrefix = "IIsStg",
             };
             using (var codeProvider = new CodeProvider(language, options))
             {
@@ -36,7 +40,7 @@ namespace Cybelio.CIMTool.Tests
                 root.GenerateSerializationCode();
                 var serialization = new StringWriter();
                 codeProvider.CodeDomProvider.GenerateCodeFromNamespace(root.SerializationNamespace.SerializationCodeNamespace, serialization, codeGeneratorOptions);
-                return new[] { management.ToString(), serialization.ToString() };
+                return new[] { management.ToString(), serialization.ToString(), root.StorageNamespace.StorageCodeNamespace.Name };
             }
         }
 
@@ -57,13 +61,14 @@ namespace Cybelio.CIMTool.Tests
             Assert.Contains("public IIsWin32LogicalDisk(ManagementObject theManagementObject, bool disposeManagementObject)", management);
             Assert.Contains("public System.Nullable<ulong> Size", management);
             Assert.Contains("public IIsSWin32LogicalDiskDriveTypeValues? DriveType", management);
-            Assert.Contains("public IIsWin32ProcessStartup StartupInfo", management);
-            Assert.Contains("public IIsCIMManagedSystemElement Antecedent", management);
+            Assert.Contains("[System.ComponentModel.DisplayNameAttribute(\"StartupInfo\")]\n        public IIsWin32ProcessStartup StartupInfo", management);
+            Assert.Contains("[System.ComponentModel.DisplayNameAttribute(\"Antecedent\")]\n        public IIsCIMManagedSystemElement Antecedent", management);
             Assert.Contains("public string[] MUILanguages", management);
             Assert.Equal(15, Regex.Matches(management, "case \"").Count);
             Assert.Contains("case \"Win32_LogicalDisk\":\n                        result = new IIsWin32LogicalDisk(", management);
 
             Assert.Contains("namespace Cybelio.CIMTool.Generated.Mgmt.CIMV2.Types\n", serialization);
+            Assert.Equal("Cybelio.CIMTool.Generated.Mgmt.CIMV2.Storage", code[2]);
             Assert.Contains("[KnownTypeAttribute(typeof(IIsSWin32LogicalDisk))]\n    public class IIsSCIMLogicalDevice : IIsSCIMLogicalElement", serialization);
             Assert.Contains("private List<IIsSCIMLogicalDevicePowerManagementCapabilitiesValues> powerManagementCapabilities;", serialization);
             Assert.Contains("public TimeSpan? SystemUpTime", serialization);
@@ -89,6 +94,12 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal("Read=1,Write=2,Execute=16", Enum(code[1], "IIsSWin32LogicalDiskAccessMaskFlags"));
             Assert.Equal("CaseSensitiveSearch=1,CasePreservedNames=2,UnicodeOnDisk=4,PersistentACLs=8",
                 Enum(code[1], "IIsSWin32LogicalDiskFileSystemFlagsFlags"));
+
+            string[] shop = Generate(CodeLanguage.CSharp, @"\\.\ROOT\Shop");
+            Assert.Equal("Zero=0,Two=2", Enum(shop[1], "IIsSShopItemModeValues"));
+            Assert.Equal("A=1,C=8", Enum(shop[1], "IIsSShopItemOptionsFlags"));
+            Assert.Equal("Reserved=0,Reserved1=1,Unknown=2", Enum(shop[1], "IIsSShopItemGradeValues"));
+            Assert.Contains("[System.ComponentModel.DisplayNameAttribute(\"Mode\")]\n        [System.ComponentModel.DescriptionAttribute(\"The \\\"mode\\\".\\nSet by hand.\")]\n        public IIsSShopItemModeValues? Mode", shop[0]);
         }
 
         [Fact]

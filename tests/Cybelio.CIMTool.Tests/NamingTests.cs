@@ -45,6 +45,9 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal("Path1", scope.AddName("Path"));
             Assert.Equal("FREESPACE1", scope.AddName("FREE SPACE"));
             Assert.Equal("FreeSpace", scope.Names["free_space"]);
+            Assert.Equal("Reserved", scope.AddName("Reserved"));
+            Assert.Equal("Reserved1", scope.AddName("Reserved"));
+            Assert.Equal("Reserved2", scope.AddName("Reserved"));
         }
     }
 }
