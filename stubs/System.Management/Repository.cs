@@ -593,7 +593,16 @@ namespace System.Management
                 Expect( ";" );
             }
             Expect( ";" );
-            ns.Instances.Add( instance );
+            // An instance of __NAMESPACE makes the namespace, which holds its one instance.
+            if ( string.Equals( instance.Class.Name, "__NAMESPACE", StringComparison.OrdinalIgnoreCase ) )
+            {
+                object name;
+                if ( !instance.Values.TryGetValue( "Name", out name ) || name == null )
+                    throw Error( "__NAMESPACE instance without a Name" );
+                repository.GetOrCreate( ns.Path + "\\" + name );
+            }
+            else
+                ns.Instances.Add( instance );
         }
 
         object Convert( object value, PropertyDecl property )

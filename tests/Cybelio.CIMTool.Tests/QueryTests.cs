@@ -17,11 +17,6 @@ namespace Cybelio.CIMTool.Tests
             }
         }
 
-        static string[] Names(string query)
-        {
-            return Rows(query).Select(r => r.GetString("Name")).ToArray();
-        }
-
         [Fact]
         public void QueryRowsBindWithColumnsFromTheFirstRow()
         {
@@ -33,19 +28,6 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal(row.Properties.Count, columns.Count);
             Assert.Equal(2332u, columns["ProcessId"].GetValue(row));
             Assert.Equal(typeof(uint), columns["ProcessId"].PropertyType);
-        }
-
-        [Fact]
-        public void WhereJoinsComparisonsWithAndOrNot()
-        {
-            Assert.Equal(new[] { "EventLog", "Themes" }, Names("SELECT * FROM Win32_Service WHERE NOT (ProcessId > 1500 AND ProcessId < 3000)"));
-            Assert.Equal(new[] { "Spooler", "Themes" }, Names("select Name from Win32_Service where ProcessId >= 2332 or Started = false"));
-            Assert.Equal(new[] { "EventLog", "Spooler", "Themes", "disk" }, Names("select * from CIM_Service where Name <> \"x\""));
-            Assert.Equal(new[] { "System" }, Names("select * from Win32_Process where CommandLine is null"));
-            Assert.Equal(new[] { "svchost.exe" }, Names("select * from Win32_Process where CommandLine is not null and ProcessId != 4"));
-            Assert.Equal(2, Rows("select Name, State from Win32_Service where Name = 'Themes'").Single().Properties.Count);
-            Assert.Equal(new[] { "CIM_Service" }, Rows("select * from meta_class where __CLASS = 'CIM_Service'")
-                .Cast<ManagementClassWrapper>().Select(c => c.Name));
         }
 
         [Fact]

@@ -40,6 +40,11 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal("CIMTYPE", errorControl.Qualifiers[0].Name);
             Assert.Empty(data.Classes.Single(c => c.Name == "CIM_ManagedSystemElement").BaseClass);
             Assert.Equal("CIMv2", ManagementScopeWrapper.GetRootData().Name);
+
+            // Namespaces made by "instance of __Namespace" in a MOF, each listed once and each opened.
+            Assert.Equal(new[] { @"\\.\ROOT\CIMV2", @"\\.\ROOT\DEFAULT", @"\\.\ROOT\Shop" }, ManagementScopeWrapper.GetScopeData(@"\\.\ROOT").Namespaces.Select(n => n.Path).OrderBy(p => p));
+            Assert.Equal(@"\\.\ROOT\Shop\Archive", ManagementScopeWrapper.GetScopeData(@"\\.\ROOT\Shop").Namespaces.Single().Path);
+            Assert.Empty(ManagementScopeWrapper.GetScopeData(@"\\.\ROOT\Shop\Archive").Classes);
         }
 
         [Fact]
