@@ -88,20 +88,18 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </summary>
         private void AppendCustomAttributes( StringBuilder sb, string indent )
         {
-            sb.AppendLine( indent + "[System.ComponentModel.DisplayNameAttribute(" + ToLiteral( DisplayName ) + ")]" );
-            var description = Description;
-            if( !string.IsNullOrWhiteSpace( description ) )
+            var attributes = new System.CodeDom.CodeSnippetTypeMember();
+            AddCustomAttributes( attributes );
+            var csharp = CodeProvider.GetCSharpCodeProvider();
+            foreach( System.CodeDom.CodeAttributeDeclaration attribute in attributes.CustomAttributes )
             {
-                sb.AppendLine( indent + "[System.ComponentModel.DescriptionAttribute(" + ToLiteral( description ) + ")]" );
-            }
-        }
-
-        private static string ToLiteral( string text )
-        {
-            using( var writer = new System.IO.StringWriter() )
-            {
-                CodeProvider.GetCSharpCodeProvider().GenerateCodeFromExpression( new System.CodeDom.CodePrimitiveExpression( text ), writer, null );
-                return writer.ToString();
+                var arguments = attribute.Arguments.Cast<System.CodeDom.CodeAttributeArgument>().Select( argument =>
+                {
+                    var writer = new System.IO.StringWriter();
+                    csharp.GenerateCodeFromExpression( argument.Value, writer, null );
+                    return writer.ToString();
+                } );
+                sb.AppendLine( indent + "[" + attribute.AttributeType.BaseType + "(" + string.Join( ", ", arguments ) + ")]" );
             }
         }
 
