@@ -83,13 +83,13 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </summary>
         List<BListEntry<TKey, TItem>> items;
         /// <summary>
-        /// Cached projection of the entry keys, rebuilt on demand by Keys; every mutating member
-        /// sets it to null so it can't go stale.
+        /// Cached projection of the entry keys, rebuilt on demand by Keys; every mutating member,
+        /// and every member that hands out entries, sets it to null so it can't go stale.
         /// </summary>
         List<TKey> keys;
         /// <summary>
         /// Cached projection of the entry items, rebuilt on demand by Values and cleared together
-        /// with keys on every mutation.
+        /// with keys on every mutation and whenever entries, whose items can be set, are handed out.
         /// </summary>
         List<TItem> values;
         EntryComparer comparer;
@@ -214,11 +214,11 @@ namespace Cybelio.CIMTool.CodeGenerator
         public void SetByIndex(int index, TKey key, TItem item)
         {
             BListEntry<TKey, TItem> tmp = new BListEntry<TKey, TItem>(key, item);
-            // An absent key resolves to its insertion point, so this replaces whatever entry sits
-            // at that position rather than appending; the caller's index must equal that position
-            // or the call throws.
+            // An absent key resolves to its insertion point, where the new entry is inserted; the
+            // caller's index must equal that position or the call throws.
             int tmpIndex = items.BinarySearch(tmp, comparer);
-            if (tmpIndex < 0)
+            bool found = tmpIndex >= 0;
+            if (!found)
             {
                 tmpIndex = ~tmpIndex;
             }
@@ -230,7 +230,14 @@ namespace Cybelio.CIMTool.CodeGenerator
             values = null;
             // The whole entry is replaced, so earlier references to the old BListEntry no longer
             // reach the list.
-            items[tmpIndex] = tmp;
+            if (found)
+            {
+                items[tmpIndex] = tmp;
+            }
+            else
+            {
+                items.Insert(tmpIndex, tmp);
+            }
         }
 
         /// <summary>
@@ -331,6 +338,8 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             get
             {
+                keys = null;
+                values = null;
                 return items[index];
             }
             set
@@ -429,6 +438,8 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// <returns>An <see cref="IEnumerator&lt;TNamedObjectType&gt;"/> that can be used to iterate through the collection.</returns>
         public IEnumerator<BListEntry<TKey, TItem>> GetEnumerator()
         {
+            keys = null;
+            values = null;
             return items.GetEnumerator();
         }
         /// <summary>
@@ -436,7 +447,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </summary>
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return items.GetEnumerator();
+            return GetEnumerator();
         }
 
 

@@ -269,8 +269,8 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             if (null == codeDomProvider)
             {
-                // A language value outside these cases leaves the provider null, and the callers
-                // then fail with a NullReferenceException.
+                // A language value outside these cases, such as Mcpp, has no provider here and
+                // throws NotSupportedException.
                 switch (Language)
                 {
                     case CodeLanguage.CSharp:
@@ -293,6 +293,8 @@ namespace Cybelio.CIMTool.CodeGenerator
                             unsignedSupported = false;
                             break;
                         }
+                    default:
+                        throw new NotSupportedException(string.Format("No code provider for {0}", Language));
                 }
             }
         }

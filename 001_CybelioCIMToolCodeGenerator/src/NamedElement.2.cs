@@ -89,10 +89,9 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             CodeMemberField field = new CodeMemberField();
             field.Name = Name;
-            // Convert.ToInt32 throws OverflowException when Value lies outside the int range, so
-            // an enumeration value above 2147483647 stops generation here even though Add accepts
-            // any long.
-            field.InitExpression = new CodePrimitiveExpression(Convert.ToInt32(Value));
+            // The enum is int-based, so a value above 2147483647, such as an unsigned 32-bit map
+            // entry, keeps its bits: 4294967295 gives -1, which the generated casts map back.
+            field.InitExpression = new CodePrimitiveExpression(unchecked((int)Value));
             Enumeration.CodeTypeDeclaration.Members.Add(field);
         }
     }
@@ -551,8 +550,8 @@ namespace Cybelio.CIMTool.CodeGenerator
 
 
         /// <summary>
-        /// Marks a property that an ancestor already declares under the same key; the flag is not
-        /// read when code is generated.
+        /// Marks a property that an ancestor already declares under the same key; such a property
+        /// gets no field or property of its own, the ancestor's is used.
         /// </summary>
         public override void ResolveDuplicates()
         {
@@ -562,7 +561,8 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         public override void GenerateSerializationCode()
         {
-            GenerateSerializationProperties();
+            if (!isInherited)
+                GenerateSerializationProperties();
         }
 
         /// <summary>
@@ -592,6 +592,8 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         public void GenerateSerializationFields()
         {
+            if (isInherited)
+                return;
             string indent = "        ";
             StringBuilder sb = new StringBuilder();
             String fieldName = FieldName;
@@ -625,9 +627,10 @@ namespace Cybelio.CIMTool.CodeGenerator
             string indent = "        ";
             StringBuilder sb = new StringBuilder();
 
-            // The display name is inserted unescaped, so a quote or backslash in it produces
-            // invalid source code.
-            sb.AppendLine(indent + "[DisplayName(\"" + DisplayName + "\")]");
+            // The display name is written as a C# literal, so a quote or backslash in it is escaped.
+            var displayName = new System.IO.StringWriter();
+            CodeProvider.GetCSharpCodeProvider().GenerateCodeFromExpression(new CodePrimitiveExpression(DisplayName), displayName, null);
+            sb.AppendLine(indent + "[DisplayName(" + displayName + ")]");
             sb.AppendLine(indent + "[DataMember]");
             sb.AppendLine(indent + "public " + propertyTypeName + " " + propertyName);
             sb.AppendLine(indent + "{");

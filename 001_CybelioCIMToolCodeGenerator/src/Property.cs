@@ -49,7 +49,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         /// <summary>
         /// Marks the property as inherited when a base class already has a property with the same
-        /// key.
+        /// key; an inherited property generates no member, the base class's is used.
         /// </summary>
         public override void ResolveDuplicates()
         {
@@ -62,7 +62,10 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         public override void GenerateManagementCode()
         {
-            GenerateManagementProperties();
+            if( !isInherited )
+            {
+                GenerateManagementProperties();
+            }
         }
 
 
@@ -806,10 +809,10 @@ namespace Cybelio.CIMTool.CodeGenerator
                 {
                     for( int i = 0; i < valuesList.Count; i++ )
                     {
-                        int value;
+                        long value;
                         // A map entry that is not an integer is skipped, and the loop goes on.
                         // For example, map {"0","x","2"} keeps the first and the third value.
-                        if( int.TryParse( valueMapList[i], out value ) == false )
+                        if( long.TryParse( valueMapList[i], out value ) == false )
                         {
                             continue;
                         }

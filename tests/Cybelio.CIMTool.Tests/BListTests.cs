@@ -33,6 +33,10 @@ namespace Cybelio.CIMTool.Tests
             list.SetByIndex(1, "c", 4);
             Assert.Equal(4, list["c"]);
             Assert.Equal(new[] { 1, 4 }, list.Values);
+
+            list.SetByIndex(1, "b", 2);
+            Assert.Equal(new[] { "a", "b", "c" }, list.Keys);
+            Assert.Equal(new[] { 1, 2, 4 }, list.Values);
         }
     }
 }

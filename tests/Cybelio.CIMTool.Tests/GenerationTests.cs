@@ -99,6 +99,7 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal("Zero=0,Two=2", Enum(shop[1], "IIsSShopItemModeValues"));
             Assert.Equal("A=1,C=8", Enum(shop[1], "IIsSShopItemOptionsFlags"));
             Assert.Equal("Reserved=0,Reserved1=1,Unknown=2", Enum(shop[1], "IIsSShopItemGradeValues"));
+            Assert.Equal("Low=0,All=-1", Enum(shop[1], "IIsSShopItemLevelValues"));
             Assert.Contains("[System.ComponentModel.DisplayNameAttribute(\"Mode\")]\n        [System.ComponentModel.DescriptionAttribute(\"The \\\"mode\\\".\\nSet by hand.\")]\n        public IIsSShopItemModeValues? Mode", shop[0]);
         }
 
@@ -116,6 +117,8 @@ namespace Cybelio.CIMTool.Tests
             Assert.Contains("public function get FreeSpace() : System.Nullable<ulong>\n        {\n            return this.GetNullableUInt64(\"FreeSpace\");", js[0]);
             Assert.Contains("System.FlagsAttribute() public enum IIsSWin32LogicalDiskAccessMaskFlags", js[1]);
             Assert.Contains("Execute = 16\n", js[1]);
+
+            Assert.Throws<NotSupportedException>(() => new CodeProvider(CodeLanguage.Mcpp, new GeneratorOptions()).FileExtension);
         }
 
         [Fact]
