@@ -64,8 +64,8 @@ namespace Cybelio.CIMTool.Types
 
         /// <summary>
         /// Enumerates the whole collection once. Failures on single items are skipped, but after
-        /// more than 10 of them enumeration stops, keeping the items already added. A failure to
-        /// enumerate at all leaves the list empty.
+        /// more than 10 of them enumeration stops, keeping the items already added. A failure of
+        /// the enumeration itself, such as an invalid query, is thrown to the caller.
         /// </summary>
         public void Initialize()
         {
@@ -114,7 +114,8 @@ namespace Cybelio.CIMTool.Types
                 }
             }
             catch (Exception )
-            {		
+            {
+                throw;
             }
         }
 

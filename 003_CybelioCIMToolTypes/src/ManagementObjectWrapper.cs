@@ -98,15 +98,15 @@ namespace Cybelio.CIMTool.Types
                 }
                 return scope;
             }
-            // Unlike Path, the given wrapper is cached as-is; null clears the cache without
-            // touching the inner scope.
+            // As with Path, the inner object keeps a copy of the scope, so the cache is cleared and
+            // the next read wraps that copy; null only clears the cache.
             set
             {
                 if ( (object)scope == (object)value )
                 {
                     return;
                 }
-                scope = value;
+                scope = null;
                 if ( value != null )
                 {
                     InnerObject.Scope = value.InnerObject;

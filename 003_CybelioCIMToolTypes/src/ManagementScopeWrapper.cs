@@ -202,14 +202,19 @@ namespace Cybelio.CIMTool.Types
                     classes = new BindingListEx<ManagementClassWrapper>();
                     ManagementObjectSearcher searcher = new ManagementObjectSearcher(innerObject,new WqlObjectQuery("select * from meta_class"));
                     using( searcher )
+                    using( ManagementObjectCollection results = searcher.Get( ) )
                     {
-                        foreach( ManagementClass menementClass in searcher.Get( ) )
+                        foreach( ManagementClass menementClass in results )
                         {
                             string name = menementClass["__CLASS"].ToString();
                             if (name.StartsWith("__") == false)
                             {
                                 ManagementClassWrapper mcw = new ManagementClassWrapper(menementClass);
                                 classes.Add(mcw);
+                            }
+                            else
+                            {
+                                menementClass.Dispose();
                             }
                         }
                     }

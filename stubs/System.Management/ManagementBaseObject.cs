@@ -128,7 +128,8 @@ namespace System.Management
         public ManagementScope Scope
         {
             get { return scope ?? ( scope = new ManagementScope() ); }
-            set { scope = value; bound = false; }
+            // As in WMI, the object keeps a copy of the scope it is given.
+            set { scope = value == null ? null : new ManagementScope( value.Path.Clone(), value.Options ); bound = false; }
         }
 
         public void Get()

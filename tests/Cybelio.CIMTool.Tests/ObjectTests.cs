@@ -64,6 +64,13 @@ namespace Cybelio.CIMTool.Tests
             Assert.Equal(process.Properties.Count, TypeDescriptor.GetProperties(loaded).Count);
             Assert.Equal(process.Qualifiers.Count, loaded.Qualifiers.Count);
             Assert.Equal("Win32_Process", loaded.SystemProperties["__CLASS"].Value);
+
+            var scoped = new ManagementObjectWrapper();
+            scoped.Scope = new ManagementScopeWrapper(@"\\.\ROOT\DEFAULT");
+            scoped.Scope.Path = new ManagementPathWrapper(@"\\.\ROOT\CIMV2");
+            scoped.Path = new ManagementPathWrapper(@"Win32_Process.Handle=""4""");
+            scoped.Get();
+            Assert.Equal("4", scoped["Handle"]);
         }
 
         [Fact]

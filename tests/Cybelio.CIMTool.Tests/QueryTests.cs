@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Linq;
+using System.Management;
 using Cybelio.CIMTool.Types;
 using Xunit;
 
@@ -42,12 +43,12 @@ namespace Cybelio.CIMTool.Tests
         }
 
         [Fact]
-        public void InvalidQueryOrClassGivesNoRows()
+        public void InvalidQueryOrClassThrows()
         {
-            Assert.Empty(Rows("select from Win32_Service"));
-            Assert.Empty(Rows("select * from Win32_Service where Name ="));
-            Assert.Empty(Rows("select * from Win32_Missing"));
-            Assert.Empty(Rows("select Missing from Win32_Service"));
+            Assert.Throws<ManagementException>(() => Rows("select from Win32_Service"));
+            Assert.Throws<ManagementException>(() => Rows("select * from Win32_Service where Name ="));
+            Assert.Throws<ManagementException>(() => Rows("select * from Win32_Missing"));
+            Assert.Throws<ManagementException>(() => Rows("select Missing from Win32_Service"));
         }
     }
 }
