@@ -23,8 +23,8 @@ namespace Cybelio.CIMTool.Wpf
 
         private void AppDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            // Marking every UI exception as handled hides it and keeps the app running, possibly
-            // in a partial state.
+            // A UI exception is shown to the user, then marked handled so the app keeps running.
+            MessageBox.Show( e.Exception.Message, "CIMTool", MessageBoxButton.OK, MessageBoxImage.Error );
             e.Handled = true;
         }
 	}

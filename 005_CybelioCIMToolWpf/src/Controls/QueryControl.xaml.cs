@@ -138,8 +138,8 @@ namespace Cybelio.CIMTool.Wpf.Controls
         }
 
         /// <summary>
-        /// Any exception from the query is swallowed here, so a failed query leaves the grid as it
-        /// was and shows no message.
+        /// A failed query empties the grid, so no earlier result is taken for it, and shows its
+        /// error.
         /// </summary>
         private void ExecuteButton_Click(object sender, RoutedEventArgs e)
         {
@@ -147,8 +147,11 @@ namespace Cybelio.CIMTool.Wpf.Controls
             {
                 ExecuteQuery();
             }
-            catch( Exception )
+            catch( Exception ex )
             {
+                dataGrid.ItemsSource = null;
+                dataGrid.Columns.Clear();
+                MessageBox.Show( ex.Message, "CIMTool", MessageBoxButton.OK, MessageBoxImage.Error );
             }
         }
     }

@@ -9,7 +9,7 @@ namespace Cybelio.CIMTool.Wpf.Controls
 	/// Graph vertex for one class; ToString gives the class's name when a ClassNode is held and the
 	/// stored name otherwise.
 	/// </summary>
-	public class ScopeViewVertex 
+	public class ScopeViewVertex : INotifyPropertyChanged
     {
         private ClassNode classNode;
         private string name;

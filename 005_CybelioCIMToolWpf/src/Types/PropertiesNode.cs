@@ -35,7 +35,9 @@ namespace Cybelio.CIMTool.Wpf.Types
                 if ( classNode == value )
                     return;
                 classNode = value;
+                children = null;
                 OnPropertyChanged( "ClassNode" );
+                OnPropertyChanged( "Items" );
             }
         }
         [Browsable(false)]
@@ -54,8 +56,8 @@ namespace Cybelio.CIMTool.Wpf.Types
         [Browsable(false)]
         public ObservableCollection<PropertyNode> Items 
         {
-            // Built on first read from the class's property collection. Later changes to the class
-            // do not show up here.
+            // Built on first read from the class's property collection, and again after ClassNode
+            // changes. Later changes to the class itself do not show up here.
             get 
             {
                 if ( children == null )
