@@ -342,6 +342,17 @@ namespace Cybelio.CIMTool.CodeGenerator
         }
 
         /// <summary>
+        /// Gets the C# text of an expression, for example the escaped literal of a string, for
+        /// code that is written as snippet text.
+        /// </summary>
+        public static string GetCSharpText(CodeExpression expression)
+        {
+            var writer = new System.IO.StringWriter();
+            GetCSharpCodeProvider().GenerateCodeFromExpression(expression, writer, null);
+            return writer.ToString();
+        }
+
+        /// <summary>
         /// Gets a Visual Basic code provider.
         /// </summary>
         /// <returns>

@@ -628,9 +628,7 @@ namespace Cybelio.CIMTool.CodeGenerator
             StringBuilder sb = new StringBuilder();
 
             // The display name is written as a C# literal, so a quote or backslash in it is escaped.
-            var displayName = new System.IO.StringWriter();
-            CodeProvider.GetCSharpCodeProvider().GenerateCodeFromExpression(new CodePrimitiveExpression(DisplayName), displayName, null);
-            sb.AppendLine(indent + "[DisplayName(" + displayName + ")]");
+            sb.AppendLine(indent + "[DisplayName(" + CodeProvider.GetCSharpText(new CodePrimitiveExpression(DisplayName)) + ")]");
             sb.AppendLine(indent + "[DataMember]");
             sb.AppendLine(indent + "public " + propertyTypeName + " " + propertyName);
             sb.AppendLine(indent + "{");

@@ -93,15 +93,9 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             var attributes = new System.CodeDom.CodeSnippetTypeMember();
             AddCustomAttributes( attributes );
-            var csharp = CodeProvider.GetCSharpCodeProvider();
             foreach( System.CodeDom.CodeAttributeDeclaration attribute in attributes.CustomAttributes )
             {
-                var arguments = attribute.Arguments.Cast<System.CodeDom.CodeAttributeArgument>().Select( argument =>
-                {
-                    var writer = new System.IO.StringWriter();
-                    csharp.GenerateCodeFromExpression( argument.Value, writer, null );
-                    return writer.ToString();
-                } );
+                var arguments = attribute.Arguments.Cast<System.CodeDom.CodeAttributeArgument>().Select( argument => CodeProvider.GetCSharpText( argument.Value ) );
                 sb.AppendLine( indent + "[" + attribute.AttributeType.BaseType + "(" + string.Join( ", ", arguments ) + ")]" );
             }
         }

@@ -110,11 +110,12 @@ namespace Cybelio.CIMTool.Wpf.Controls
             var query = new ObjectQueryWrapper(queryString);
             using (var searcher = new ManagementObjectSearcherWrapper(scope, query))
             {
-                var results = searcher.Get();
                 // ItemsSource is cleared before the columns so the grid drops the previous
-                // result's generated columns and does not keep them for the new result set.
+                // result's generated columns and does not keep them for the new result set. Both
+                // go before the query runs, so a failed query leaves the grid empty.
                 dataGrid.ItemsSource = null;
                 dataGrid.Columns.Clear();
+                var results = searcher.Get();
                 var view = new BindingListCollectionView(results);
 
                 // subscribe to the view's item changed notifications
@@ -138,8 +139,8 @@ namespace Cybelio.CIMTool.Wpf.Controls
         }
 
         /// <summary>
-        /// A failed query empties the grid, so no earlier result is taken for it, and shows its
-        /// error.
+        /// ExecuteQuery empties the grid before the query runs, so a failed query leaves no earlier
+        /// result to be taken for it; its error is shown here.
         /// </summary>
         private void ExecuteButton_Click(object sender, RoutedEventArgs e)
         {
@@ -149,8 +150,6 @@ namespace Cybelio.CIMTool.Wpf.Controls
             }
             catch( Exception ex )
             {
-                dataGrid.ItemsSource = null;
-                dataGrid.Columns.Clear();
                 MessageBox.Show( ex.Message, "CIMTool", MessageBoxButton.OK, MessageBoxImage.Error );
             }
         }
