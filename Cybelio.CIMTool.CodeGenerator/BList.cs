@@ -41,7 +41,7 @@ namespace Cybelio.CIMTool.CodeGenerator
             }
         }
         /// <summary>
-        /// Gets or sets the item tihs entry refers to.
+        /// Gets or sets the item this entry refers to.
         /// </summary>
         public TItem Item
         {
@@ -191,8 +191,8 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             // A probe entry carrying only the key is enough, because the comparer ignores the
             // item.
-            BListEntry<TKey, TItem> tmp = new BListEntry<TKey, TItem>(key, default(TItem));
-            int index = items.BinarySearch(tmp, comparer);
+            BListEntry<TKey, TItem> probe = new BListEntry<TKey, TItem>(key, default(TItem));
+            int index = items.BinarySearch(probe, comparer);
             if (index >= 0)
             {
                 return items[index].Item;
@@ -213,10 +213,10 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// <param name="item">The value to set.</param>
         public void SetByIndex(int index, TKey key, TItem item)
         {
-            BListEntry<TKey, TItem> tmp = new BListEntry<TKey, TItem>(key, item);
+            BListEntry<TKey, TItem> newEntry = new BListEntry<TKey, TItem>(key, item);
             // An absent key resolves to its insertion point, where the new entry is inserted; the
             // caller's index must equal that position or the call throws.
-            int tmpIndex = items.BinarySearch(tmp, comparer);
+            int tmpIndex = items.BinarySearch(newEntry, comparer);
             bool found = tmpIndex >= 0;
             if (!found)
             {
@@ -232,11 +232,11 @@ namespace Cybelio.CIMTool.CodeGenerator
             // reach the list.
             if (found)
             {
-                items[tmpIndex] = tmp;
+                items[tmpIndex] = newEntry;
             }
             else
             {
-                items.Insert(tmpIndex, tmp);
+                items.Insert(tmpIndex, newEntry);
             }
         }
 
@@ -405,7 +405,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         }
         /// <summary>
         /// Returns a <c>false</c> as <see cref="BList&lt;TKey,TItem&gt;"/> instances
-        /// arenot readonly once created.
+        /// are not readonly once created.
         /// </summary>
         public bool IsReadOnly
         {

@@ -74,7 +74,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         }
         /// <summary>
         /// Gets the <see cref="CodeTypeDeclaration"/> for the type representing
-        /// the CIM class being modelled in the managmenet namespace.
+        /// the CIM class being modelled in the management namespace.
         /// </summary>
         public CodeTypeDeclaration CodeTypeDeclaration
         {
@@ -177,9 +177,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             // The lazy RelatedClasses property is used so this check works before code generation
             // has filled it.
-            var relatedClasses = RelatedClasses;
-
-            if (relatedClasses.ContainsKey(theRelatedClassName))
+            if (RelatedClasses.ContainsKey(theRelatedClassName))
                 return true;
 
             if (BaseClass != null)
@@ -304,12 +302,12 @@ namespace Cybelio.CIMTool.CodeGenerator
             string baseClassName = ManagementClass.BaseClassName;
             if (!string.IsNullOrWhiteSpace(baseClassName))
             {
-                NamedElement tmp;
+                NamedElement element;
                 // A base class outside this namespace leaves baseClass null, and the generated
                 // type then derives from BaseElement.
-                if (Namespace.Elements.TryGetValue(baseClassName, out tmp))
+                if (Namespace.Elements.TryGetValue(baseClassName, out element))
                 {
-                    baseClass = tmp as Class;
+                    baseClass = element as Class;
                 }
             }
         }
@@ -340,17 +338,16 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </summary>
         public override void GenerateManagementCode()
         {
-            CodeTypeDeclaration declataration = CodeTypeDeclaration;
-            Class newBaseClass = BaseClass;
-            if (null != newBaseClass)
+            CodeTypeDeclaration declaration = CodeTypeDeclaration;
+            if (null != BaseClass)
             {
                 // Uses the base class's generated Name, so base names must be final before this
                 // runs.
-                declataration.BaseTypes.Add(new CodeTypeReference(newBaseClass.Name));
+                declaration.BaseTypes.Add(new CodeTypeReference(BaseClass.Name));
             }
             else
             {
-                declataration.BaseTypes.Add(new CodeTypeReference("BaseElement"));
+                declaration.BaseTypes.Add(new CodeTypeReference("BaseElement"));
             }
 
             AddConstructors();
@@ -360,8 +357,7 @@ namespace Cybelio.CIMTool.CodeGenerator
                 eachProperty.GenerateManagementCode();
             }
             {
-                var relatedClasses = RelatedClasses;
-                foreach (ManagementClassWrapper each in relatedClasses.Values)
+                foreach (ManagementClassWrapper each in RelatedClasses.Values)
                 {
                     string createMethod = Namespace.NamespaceClassFactory.Name + ".CreateObject";
                     string margin = "        ";
@@ -429,11 +425,11 @@ namespace Cybelio.CIMTool.CodeGenerator
 
                     CodeSnippetTypeMember snippet = new CodeSnippetTypeMember(code.ToString());
 
-                    declataration.Members.Add(snippet);
+                    declaration.Members.Add(snippet);
                 }
                 // The type is added only after all members are attached; it is added once per
                 // call.
-                Namespace.ManagementCodeNamespace.Types.Add(declataration);
+                Namespace.ManagementCodeNamespace.Types.Add(declaration);
             }
 
         }
@@ -449,7 +445,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         void AddConstructorWithManagementObject()
         {
-            CodeTypeDeclaration declataration = CodeTypeDeclaration;
+            CodeTypeDeclaration declaration = CodeTypeDeclaration;
             {
                 CodeConstructor constructor = new CodeConstructor();
                 constructor.Attributes = MemberAttributes.Public;
@@ -458,7 +454,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
                 constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression("theManagementObject"));
 
-                declataration.Members.Add(constructor);
+                declaration.Members.Add(constructor);
             }
             {
                 CodeConstructor constructor = new CodeConstructor();
@@ -470,7 +466,7 @@ namespace Cybelio.CIMTool.CodeGenerator
                 constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression("theManagementObject"));
                 constructor.BaseConstructorArgs.Add(new CodeArgumentReferenceExpression("disposeManagementObject"));
 
-                declataration.Members.Add(constructor);
+                declaration.Members.Add(constructor);
             }
 
         }

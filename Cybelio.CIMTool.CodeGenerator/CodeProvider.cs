@@ -186,7 +186,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         /// <summary>
         /// Prefixes the name according to the provide prefix and also performs
-        /// prefix tranlations according to the <see cref="PrefixReplacements"/>
+        /// prefix translations according to the <see cref="PrefixReplacements"/>
         /// dictionary of key/value pairs.
         /// </summary>
         public string PrefixName(string theName)
@@ -219,7 +219,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         /// <summary>
         /// Prefixes the name according to the provide serialization prefix and also performs
-        /// prefix tranlations according to the <see cref="PrefixReplacements"/>
+        /// prefix translations according to the <see cref="PrefixReplacements"/>
         /// dictionary of key/value pairs.
         /// </summary>
         public string PrefixSerializationName(string theName)
@@ -330,8 +330,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             try
             {
-                CodeDomProvider temp = new CSharpCodeProvider();
-                return temp;
+                return new CSharpCodeProvider();
             }
             catch (Exception exception)
             {
@@ -367,8 +366,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             try
             {
-                CodeDomProvider temp = new VBCodeProvider();
-                return temp;
+                return new VBCodeProvider();
             }
             catch (Exception exception)
             {
@@ -392,8 +390,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             try
             {
-                CodeDomProvider temp = new JScriptCodeProvider();
-                return temp;
+                return new JScriptCodeProvider();
             }
             catch (Exception exception)
             {

@@ -190,7 +190,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         }
 
         /// <summary>
-        /// Invoked to ensure that duplicate entries are merge nefore code generation starts.
+        /// Invoked to ensure that duplicate entries are merged before code generation starts.
         /// </summary>
         public virtual void ResolveDuplicates()
         {
@@ -223,9 +223,6 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </returns>
         public bool IsSystemDefined(string theName)
         {
-            bool result = false;
-
-
             // Checks the exact spelling only, since the keyword lookup is case-sensitive.
             if (CSharpKeyWords.IsKeyWord(theName))
                 return true;
@@ -246,8 +243,8 @@ namespace Cybelio.CIMTool.CodeGenerator
             {
                 // Reserves any name that matches a type in the System namespace of the core
                 // library, such as String, so generated types don't hide it.
-                Type newType = typeof(System.Object).Assembly.GetType("System." + theName, false);
-                if (null != newType)
+                Type type = typeof(System.Object).Assembly.GetType("System." + theName, false);
+                if (null != type)
                 {
                     return true;
                 }
@@ -256,14 +253,14 @@ namespace Cybelio.CIMTool.CodeGenerator
             {
                 // Reserves the names of the System.Management types used by the generated
                 // wrappers.
-                Type newType = typeof(System.Management.ManagementClass).Assembly.GetType("System.Management." + theName, false);
-                if (null != newType)
+                Type type = typeof(System.Management.ManagementClass).Assembly.GetType("System.Management." + theName, false);
+                if (null != type)
                 {
                     return true;
                 }
             }
 
-            return result;
+            return false;
         }
         /// <summary>
         /// Converts <paramref name="theName"/> to the form used in the associated
@@ -300,27 +297,27 @@ namespace Cybelio.CIMTool.CodeGenerator
                 {
                     tmpKey = tmpKey + i.ToString();
                 }
-                StringBuilder tmp = new StringBuilder();
+                StringBuilder builder = new StringBuilder();
                 // An identifier cannot start with a digit, so "32Bit" becomes "C32Bit".
                 if (char.IsDigit(tmpKey[0]))
                 {
-                    tmp.Append('C');
+                    builder.Append('C');
                 }
 
-                bool capitial = true;
+                bool capital = true;
                 foreach (char c in tmpKey)
                 {
                     // Spaces and underscores are dropped and the next character is capitalised, so
                     // "free_space" becomes "FreeSpace".
                     if (char.IsWhiteSpace(c) || c == '_')
                     {
-                        capitial = true;
+                        capital = true;
                         continue;
                     }
                     else if (c == '/')
                     {
                         // A slash becomes the word Or, so "Read/Write" becomes "ReadOrWrite".
-                        tmp.Append("Or");
+                        builder.Append("Or");
                         continue;
                     }
                     else if (c == '\\' || c == '-' || c == '(' || c == ')')
@@ -328,17 +325,17 @@ namespace Cybelio.CIMTool.CodeGenerator
                         continue;
                     }
 
-                    if (capitial)
+                    if (capital)
                     {
-                        tmp.Append(Char.ToUpper(c));
+                        builder.Append(Char.ToUpper(c));
                     }
                     else
                     {
-                        tmp.Append(c);
+                        builder.Append(c);
                     }
-                    capitial = false;
+                    capital = false;
                 }
-                string name = tmp.ToString();
+                string name = builder.ToString();
                 name = PrefixName(name);
                 // Prefixing comes before validation so the final identifier, not the raw one, is
                 // checked for clashes.

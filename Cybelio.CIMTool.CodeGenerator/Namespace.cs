@@ -213,17 +213,16 @@ namespace Cybelio.CIMTool.CodeGenerator
             {
                 if (namedElement is Class)
                 {
-                    Class errorHandlingClass = (Class)namedElement;
-                    allClasses.Add(errorHandlingClass);
+                    allClasses.Add((Class)namedElement);
                 }
             }
             // Sorting with ClassComparer fixes the order the classes are emitted in, whatever the
             // dictionary order happens to be.
             allClasses.Sort(new ClassComparer());
 
-            foreach (Class errorHandlingClass in allClasses)
+            foreach (Class @class in allClasses)
             {
-                errorHandlingClass.GenerateManagementCode();
+                @class.GenerateManagementCode();
             }
 
             // The factory is generated after all the classes, so its type is added to the

@@ -28,8 +28,7 @@ namespace Cybelio.CIMTool.CodeGenerator
                 // Namespace, which throws InvalidCastException if it is neither.
                 if (Parent is Class)
                 {
-                    Class @class = (Class)Parent;
-                    return @class.Namespace;
+                    return ((Class)Parent).Namespace;
                 }
                 return (Namespace)Parent;
             }
@@ -59,8 +58,7 @@ namespace Cybelio.CIMTool.CodeGenerator
             {
                 if (namedElement is Class)
                 {
-                    Class errorHandlingClass = (Class)namedElement;
-                    allClasses.Add(errorHandlingClass);
+                    allClasses.Add((Class)namedElement);
                 }
             }
             // Twelve spaces, three levels of four, so the snippet lines up as a member inside a

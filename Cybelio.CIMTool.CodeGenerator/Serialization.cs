@@ -134,8 +134,7 @@ namespace Cybelio.CIMTool.CodeGenerator
                 // chain until a SerializationNamespace is reached.
                 if (Parent is SerializationClass)
                 {
-                    SerializationClass cls = (SerializationClass)Parent;
-                    return cls.SerializationNamespace;
+                    return ((SerializationClass)Parent).SerializationNamespace;
                 }
                 return (SerializationNamespace)Parent;
             }
@@ -164,10 +163,9 @@ namespace Cybelio.CIMTool.CodeGenerator
                 if( descendants == null)
                 {
                     descendants = new List<SerializationClass>();
-                    ManagementClassWrapper mc = ManagementClass.ManagementClass;
                     // The subclass collection is disposed after enumeration, which is why the
                     // results are copied into a list first.
-                    using (ManagementObjectCollectionWrapper moc = mc.GetSubclasses())
+                    using (ManagementObjectCollectionWrapper moc = ManagementClass.ManagementClass.GetSubclasses())
                     {
                         NamedElement value;
                         foreach( ManagementClassWrapper subClass in moc)
@@ -188,8 +186,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         /// </summary>
         void RecursivelyAddDescendants(Dictionary<string, SerializationClass> dictionary)
         {
-            List<SerializationClass> list = Descendants;
-            foreach (SerializationClass descendant in list)
+            foreach (SerializationClass descendant in Descendants)
             {
                 if (!dictionary.ContainsKey(descendant.Key))
                 {
@@ -254,7 +251,7 @@ namespace Cybelio.CIMTool.CodeGenerator
         {
             if (baseClass != null)
             {
-                bool result = ((Object)theClass) == ((Object)baseClass);
+                bool result = theClass == baseClass;
                 if (result == false)
                     result = baseClass.DescendsFrom(theClass);
                 return result;
@@ -321,7 +318,7 @@ namespace Cybelio.CIMTool.CodeGenerator
 
         /// <summary>
         /// Called from the CodeTypeDeclaration getter while codeTypeDeclaration is being
-        /// initialised, so the field and the argument refer to the same object at that point.
+        /// initialised.
         /// </summary>
         public void AddAttributes( CodeTypeDeclaration declaration )
         {
@@ -331,7 +328,7 @@ namespace Cybelio.CIMTool.CodeGenerator
             string description = Description;
             if (!String.IsNullOrWhiteSpace(description))
             {
-                codeTypeDeclaration.CustomAttributes.Add(
+                declaration.CustomAttributes.Add(
                     new CodeAttributeDeclaration(new CodeTypeReference(typeof(DescriptionAttribute)),
                     new CodeAttributeArgument(new CodePrimitiveExpression(description))));
             }
@@ -357,12 +354,11 @@ namespace Cybelio.CIMTool.CodeGenerator
         public override void GenerateSerializationCode()
         {
             CodeTypeDeclaration declaration = CodeTypeDeclaration;
-            SerializationClass baseClass = BaseClass;
-            if (baseClass != null)
+            if (BaseClass != null)
             {
                 // The base type is referenced by its generated name, so the base class must
                 // produce a type with that same name in this namespace.
-                declaration.BaseTypes.Add(new CodeTypeReference(baseClass.Name));
+                declaration.BaseTypes.Add(new CodeTypeReference(BaseClass.Name));
             }
             foreach (SerializationProperty property in properties)
             {
