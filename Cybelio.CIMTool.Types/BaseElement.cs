@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using Cybelio.CIMTool.Data;
 using System.Collections.Generic;
-using System.Windows.Forms;
 
 namespace Cybelio.CIMTool.Types
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Management;
-using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 
 namespace Cybelio.CIMTool.Types
 {

@@ -109,7 +109,7 @@ namespace Cybelio.CIMTool.Types
                 var cp = innerObject.ClassPath;
                 if ( cp != null )
                 {
-                    classPath = new ManagementPathWrapper( innerObject.ClassPath );
+                    classPath = new ManagementPathWrapper( cp );
                 }
                 else
                 {
@@ -138,48 +138,39 @@ namespace Cybelio.CIMTool.Types
                 // wrapper.
                 if ( theObject is Mgmt.ManagementClass )
                 {
-                    Mgmt.ManagementClass mc = (Mgmt.ManagementClass)theObject;
-                    return new ManagementClassWrapper( mc );
+                    return new ManagementClassWrapper( (Mgmt.ManagementClass)theObject );
                 }
                 if ( theObject is Mgmt.ManagementObject )
                 {
-                    Mgmt.ManagementObject mo = (Mgmt.ManagementObject)theObject;
-                    return new ManagementObjectWrapper( mo );
+                    return new ManagementObjectWrapper( (Mgmt.ManagementObject)theObject );
                 }
                 if ( theObject is Mgmt.ManagementBaseObject )
                 {
-                    Mgmt.ManagementBaseObject mbo = (Mgmt.ManagementBaseObject)theObject;
-                    return new ManagementBaseObjectWrapper( mbo, false );
+                    return new ManagementBaseObjectWrapper( (Mgmt.ManagementBaseObject)theObject, false );
                 }
                 if ( theObject is Mgmt.PropertyData )
                 {
-                    Mgmt.PropertyData propertyData = (Mgmt.PropertyData)theObject;
-                    return new PropertyDataWrapper( propertyData );
+                    return new PropertyDataWrapper( (Mgmt.PropertyData)theObject );
                 }
                 if ( theObject is Mgmt.PropertyDataCollection )
                 {
-                    Mgmt.PropertyDataCollection propertyDataCollection = (Mgmt.PropertyDataCollection)theObject;
-                    return new PropertyDataCollectionWrapper( propertyDataCollection );
+                    return new PropertyDataCollectionWrapper( (Mgmt.PropertyDataCollection)theObject );
                 }
                 if ( theObject is Mgmt.QualifierData )
                 {
-                    Mgmt.QualifierData qualifierData = (Mgmt.QualifierData)theObject;
-                    return new QualifierDataWrapper( qualifierData );
+                    return new QualifierDataWrapper( (Mgmt.QualifierData)theObject );
                 }
                 if ( theObject is Mgmt.QualifierDataCollection )
                 {
-                    Mgmt.QualifierDataCollection qualifierDataCollection = (Mgmt.QualifierDataCollection)theObject;
-                    return new QualifierDataCollectionWrapper( qualifierDataCollection );
+                    return new QualifierDataCollectionWrapper( (Mgmt.QualifierDataCollection)theObject );
                 }
                 if ( theObject is Mgmt.MethodData )
                 {
-                    Mgmt.MethodData methodData = (Mgmt.MethodData)theObject;
-                    return new MethodDataWrapper( methodData );
+                    return new MethodDataWrapper( (Mgmt.MethodData)theObject );
                 }
                 if ( theObject is Mgmt.MethodDataCollection )
                 {
-                    Mgmt.MethodDataCollection methodDataCollection = (Mgmt.MethodDataCollection)theObject;
-                    return new MethodDataCollectionWrapper( methodDataCollection );
+                    return new MethodDataCollectionWrapper( (Mgmt.MethodDataCollection)theObject );
                 }
                 return theObject;
             }
@@ -934,8 +925,7 @@ namespace Cybelio.CIMTool.Types
 
         protected virtual PropertyDescriptor GetPropertyDescriptor( PropertyDataWrapper property )
         {
-            ManagementBaseObjectPropertyDescriptor managementBaseObjectPropertyDescriptor = new ManagementBaseObjectPropertyDescriptor( this, property );
-            return managementBaseObjectPropertyDescriptor;
+            return new ManagementBaseObjectPropertyDescriptor( this, property );
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Management;
-using System.Windows.Forms;
 using System.Xml.Serialization;
 
 
@@ -477,10 +476,10 @@ namespace Cybelio.CIMTool.Types
         {
             get
             {
-                object tmp = InnerObject["__CLASS"];
-                if (tmp != null)
+                object className = InnerObject["__CLASS"];
+                if (className != null)
                 {
-                    return tmp.ToString();
+                    return className.ToString();
                 }
                 return string.Empty;
             }

@@ -69,53 +69,44 @@ namespace Cybelio.CIMTool.Types
         /// </summary>
         public void Initialize()
         {
-            try
+            ManagementObjectCollection.ManagementObjectEnumerator enumerator = innerObject.GetEnumerator();
+            int errorCount = 0;
+            using (enumerator)
             {
-                ManagementObjectCollection.ManagementObjectEnumerator enumerator = innerObject.GetEnumerator();
-                int errorCount = 0;
-                using (enumerator)
+                while (enumerator.MoveNext())
                 {
-                    while (enumerator.MoveNext())
+                    try
                     {
-                        try
+                        System.Management.ManagementBaseObject mbo = enumerator.Current;
+                        if (mbo != null)
                         {
-                            System.Management.ManagementBaseObject mbo = enumerator.Current;
-                            if (mbo != null)
+                            // ManagementClass is tested first because it is a subtype of
+                            // ManagementObject and would otherwise be wrapped as a plain
+                            // instance.
+                            if (mbo is System.Management.ManagementClass)
                             {
-                                // ManagementClass is tested first because it is a subtype of
-                                // ManagementObject and would otherwise be wrapped as a plain
-                                // instance.
-                                if (mbo is System.Management.ManagementClass)
-                                {
-                                    System.Management.ManagementClass mc = (System.Management.ManagementClass)mbo;
-                                    Add(new ManagementClassWrapper(mc));
-                                }
-                                else if (mbo is System.Management.ManagementObject)
-                                {
-                                    System.Management.ManagementObject mo = (System.Management.ManagementObject)mbo;
-                                    Add(new ManagementObjectWrapper(mo));
-                                }
-                                else
-                                {
-                                    Add(new ManagementBaseObjectWrapper(mbo, false));
-                                }
+                                Add(new ManagementClassWrapper((System.Management.ManagementClass)mbo));
+                            }
+                            else if (mbo is System.Management.ManagementObject)
+                            {
+                                Add(new ManagementObjectWrapper((System.Management.ManagementObject)mbo));
+                            }
+                            else
+                            {
+                                Add(new ManagementBaseObjectWrapper(mbo, false));
                             }
                         }
-                        catch (Exception)
-                        {
-                            ++errorCount;
-                            if (errorCount > 10)
-                            {
-                                return;
-                            }
-                        }
-
                     }
+                    catch (Exception)
+                    {
+                        ++errorCount;
+                        if (errorCount > 10)
+                        {
+                            return;
+                        }
+                    }
+
                 }
-            }
-            catch (Exception )
-            {
-                throw;
             }
         }
 

@@ -47,7 +47,7 @@ namespace Cybelio.CIMTool.Types
         {
             get
             {
-                return (ManagementObject)(object)innerObject;
+                return (ManagementObject)innerObject;
             }
         }
 
@@ -76,7 +76,7 @@ namespace Cybelio.CIMTool.Types
             // value only clears the cache.
             set
             {
-                if ( (object)path == (object)value )
+                if ( path == value )
                 {
                     return;
                 }
@@ -102,7 +102,7 @@ namespace Cybelio.CIMTool.Types
             // the next read wraps that copy; null only clears the cache.
             set
             {
-                if ( (object)scope == (object)value )
+                if ( scope == value )
                 {
                     return;
                 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Management;
-using System.Windows.Forms;
 using System.ComponentModel;
 
 namespace Cybelio.CIMTool.Types

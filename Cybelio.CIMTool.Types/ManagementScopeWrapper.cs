@@ -25,7 +25,7 @@ namespace Cybelio.CIMTool.Types
 
         public ManagementScopeWrapper( ManagementPathWrapper thePath )
         {
-            innerObject = new ManagementScope(thePath.InnerObject as ManagementPath);
+            innerObject = new ManagementScope(thePath.InnerObject);
         }
 
         public ManagementScopeWrapper( string thePath )
@@ -134,7 +134,7 @@ namespace Cybelio.CIMTool.Types
                 path = null;
                 if( value != null )
                 {
-                    InnerObject.Path = (ManagementPath)(value.InnerObject);
+                    InnerObject.Path = value.InnerObject;
                 }
             }
         }
@@ -204,17 +204,17 @@ namespace Cybelio.CIMTool.Types
                     using( searcher )
                     using( ManagementObjectCollection results = searcher.Get( ) )
                     {
-                        foreach( ManagementClass menementClass in results )
+                        foreach( ManagementClass managementClass in results )
                         {
-                            string name = menementClass["__CLASS"].ToString();
+                            string name = managementClass["__CLASS"].ToString();
                             if (name.StartsWith("__") == false)
                             {
-                                ManagementClassWrapper mcw = new ManagementClassWrapper(menementClass);
+                                ManagementClassWrapper mcw = new ManagementClassWrapper(managementClass);
                                 classes.Add(mcw);
                             }
                             else
                             {
-                                menementClass.Dispose();
+                                managementClass.Dispose();
                             }
                         }
                     }
@@ -284,16 +284,14 @@ namespace Cybelio.CIMTool.Types
         {
             ManagementScopeWrapper scope = new ManagementScopeWrapper(@"\\.\ROOT\CIMv2");
 
-            Cybelio.CIMTool.Data.ManagementScopeData result = scope.GetData();
-            return result;
+            return scope.GetData();
         }
 
         public static Cybelio.CIMTool.Data.ManagementScopeData GetScopeData( string path )
         {
             ManagementScopeWrapper scope = new ManagementScopeWrapper(path);
 
-            Cybelio.CIMTool.Data.ManagementScopeData result = scope.GetData();
-            return result;
+            return scope.GetData();
         }
 
     }

@@ -40,7 +40,7 @@ namespace Cybelio.CIMTool.Types
                 // WqlObjectQuery derives from ObjectQuery, so this test must come before the
                 // general case or WQL queries would get the plain wrapper.
                 if ( query is WqlObjectQuery )
-                    return new WqlObjectQueryWrapper( ( (WqlObjectQuery)query) );
+                    return new WqlObjectQueryWrapper( (WqlObjectQuery)query );
                 return new ObjectQueryWrapper( query );
             }
             return null;

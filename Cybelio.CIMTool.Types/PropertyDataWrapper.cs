@@ -183,10 +183,10 @@ namespace Cybelio.CIMTool.Types
             {
                 if ( Type == CimType.DateTime )
                 {
-                    QualifierDataWrapper intervalqualifer = Qualifiers["SubType"];
-                    if ( intervalqualifer != null )
+                    QualifierDataWrapper subType = Qualifiers["SubType"];
+                    if ( subType != null )
                     {
-                        if ( String.Compare( Qualifiers["SubType"].Value.ToString( ), "interval", StringComparison.OrdinalIgnoreCase )
+                        if ( String.Compare( subType.Value.ToString( ), "interval", StringComparison.OrdinalIgnoreCase )
                             == 0 )
                         {
                             return true;
