@@ -112,7 +112,7 @@ namespace Cybelio.CIMTool.Wpf {
                 var optionsWindow = new Cybelio.CIMTool.Wpf.Forms.GeneratorOptionsWindow();
                 optionsWindow.DataContext = options;
                 var dialogResult = optionsWindow.ShowDialog();
-                if (dialogResult != null && dialogResult==true)
+                if (dialogResult == true)
                 {
 
                     using (var codeProvider = new Cybelio.CIMTool.CodeGenerator.CodeProvider(Cybelio.CIMTool.CodeGenerator.CodeLanguage.CSharp, options))
@@ -132,7 +132,7 @@ namespace Cybelio.CIMTool.Wpf {
 
                                 var editor = new Cybelio.CIMTool.Wpf.Controls.EditorControl();
                                 memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
-                                editor.LoadFromSream(memoryStream);
+                                editor.LoadFromStream(memoryStream);
                                 editor.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                                 editor.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
 
@@ -155,7 +155,7 @@ namespace Cybelio.CIMTool.Wpf {
 
                                 var editor = new Cybelio.CIMTool.Wpf.Controls.EditorControl();
                                 memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
-                                editor.LoadFromSream(memoryStream);
+                                editor.LoadFromStream(memoryStream);
                                 editor.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                                 editor.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
 

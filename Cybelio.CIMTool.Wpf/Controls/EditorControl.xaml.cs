@@ -11,14 +11,14 @@ namespace Cybelio.CIMTool.Wpf.Controls
     public partial class EditorControl : UserControl
     {
         /// <summary>
-        /// Text is loaded only through LoadFromSream; the stream is passed straight to the
+        /// Text is loaded only through LoadFromStream; the stream is passed straight to the
         /// AvalonEdit TextEditor.
         /// </summary>
         public EditorControl()
         {
             InitializeComponent();
         }
-        public void LoadFromSream(Stream theStream)
+        public void LoadFromStream(Stream theStream)
         {
             textEditor.Load(theStream);
         }

@@ -59,7 +59,7 @@ namespace Cybelio.CIMTool.Wpf.Controls
 
         public override string ToString()
         {
-            return string.Format("{0}", classNode != null ? classNode.Name : name) ;
+            return classNode != null ? classNode.Name : name;
         }
 	}
 }

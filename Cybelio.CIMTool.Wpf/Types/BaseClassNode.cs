@@ -52,16 +52,16 @@ namespace Cybelio.CIMTool.Wpf.Types
             {
                 children = new ObservableCollection<ClassNode>();
                 
-                var Derivation = ManagementClass.Derivation;
-                if( Derivation.Count > 0)
+                var derivation = ManagementClass.Derivation;
+                if( derivation.Count > 0)
                 {
                     // Derivation[0] is the direct parent; later entries are more distant
                     // ancestors.
-                    string derivedClassName = Derivation[0];
+                    string baseClassName = derivation[0];
                     ClassNode baseClass;
                     // The base class is looked for first in the same namespace, then in the root
                     // namespace's AllClasses.
-                    baseClass = ClassNode.Parent.FindByName(derivedClassName);
+                    baseClass = ClassNode.Parent.FindByName(baseClassName);
                     if( baseClass != null)
                     {
                         children.Add(baseClass);
@@ -72,9 +72,9 @@ namespace Cybelio.CIMTool.Wpf.Types
                     else
                     {
                         var rootNamespace = GetNodeRootNamespace();
-                        if( rootNamespace.AllClasses.ContainsKey(derivedClassName))
+                        if( rootNamespace.AllClasses.ContainsKey(baseClassName))
                         {
-                            baseClass = rootNamespace.AllClasses[derivedClassName];
+                            baseClass = rootNamespace.AllClasses[baseClassName];
                             children.Add(baseClass);
                             baseClass.Descendants.Add(ClassNode);
                         }

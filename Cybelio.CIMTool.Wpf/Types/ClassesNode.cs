@@ -69,11 +69,11 @@ namespace Cybelio.CIMTool.Wpf.Types
                     children = new ObservableCollection<ClassNode>();
                     const string qryStr = @"select * from meta_class";
                     var query = new WqlObjectQueryWrapper(qryStr);
-                    using (var mos = new ManagementObjectSearcherWrapper(ManagementScope, query, null))
+                    using (var searcher = new ManagementObjectSearcherWrapper(ManagementScope, query, null))
                     {
-                        var es = mos.Get();
-                        List<ClassNode> tmp = new List<ClassNode>();
-                        foreach (ManagementClassWrapper obj in es)
+                        var results = searcher.Get();
+                        List<ClassNode> classNodes = new List<ClassNode>();
+                        foreach (ManagementClassWrapper obj in results)
                         {
                             string name = obj["__CLASS"].ToString();
                             // Names starting with "__" are system classes and are left out of the
@@ -81,16 +81,16 @@ namespace Cybelio.CIMTool.Wpf.Types
                             if( name.StartsWith("__"))
                                 continue;
                             ClassNode classNode = new ClassNode(this, name, obj);
-                            tmp.Add(classNode);
+                            classNodes.Add(classNode);
                         }
 
                         // Sorted by name with CompareTo, which is culture-sensitive and
                         // case-aware.
-                        tmp.Sort((first, second) =>
+                        classNodes.Sort((first, second) =>
                         {
                             return first.Name.CompareTo(second.Name);
                         });
-                        tmp.ForEach((element) =>
+                        classNodes.ForEach((element) =>
                         {
                             children.Add(element);
                         }

@@ -54,8 +54,7 @@ namespace Cybelio.CIMTool.Wpf.Types
         /// </summary>
         public Qualifier Add( QualifierDataWrapper qualifierData )
         {
-            Qualifier qualifier = null;
-            qualifier = new Qualifier( this, qualifierData );
+            Qualifier qualifier = new Qualifier( this, qualifierData );
             qualifiers.Add( qualifier );
 
             return qualifier;
