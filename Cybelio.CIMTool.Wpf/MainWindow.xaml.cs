@@ -1,22 +1,9 @@
 namespace Cybelio.CIMTool.Wpf {
     using System;
-    using System.Diagnostics;
     using System.Windows;
-    using System.Windows.Automation;
     using System.Windows.Controls;
-    using System.Windows.Controls.Primitives;
-    using System.Windows.Ink;
-    using System.Windows.Markup;
-    using System.Windows.Media;
-    using System.Windows.Media.Animation;
-    using System.Windows.Media.Effects;
-    using System.Windows.Media.Media3D;
-    using System.Windows.Media.TextFormatting;
     using System.Windows.Controls.WpfPropertyGrid;
-    using AvalonDock;
     using AvalonDock.Layout;
-    using AvalonDock.Controls;
-    using AvalonDock.Layout.Serialization;
     using Cybelio.CIMTool.Wpf.Types;
     /// <summary>
     /// MainWindow
